@@ -21,7 +21,7 @@ namespace DradeNo
             All,
             Verbose,
             Medium,
-            Hign,
+            High,
             Information,
             Monitorable,
             Unexpected,
