@@ -194,17 +194,6 @@ namespace DradeNo {
                 }, login);
 
                 fieldsSP = new[] {
-                    "Login",
-                    "FormattedLogin"
-                };
-                // SPUsers versions are processed first because the join in the query above finds
-                // them through SPUsers.Login, which this step hashes.
-                UpdateTable(connect, "select * from [dbo].[SPUsers] WHERE [Login] like '%' + @login", fieldsSP,
-                    "UPDATE [dbo].[SPUsers] SET [Login] = @p1, [FormattedLogin] = @p2 WHERE ([Id] = @p3)", new[]{
-                    "Id"
-                }, login);
-
-                fieldsSP = new[] {
                     "Login"
                 };
                 UpdateTable(connect, "select * from [dbo].[SPUsersProfileVersions] WHERE [Login] like '%' + @login", fieldsSP,
@@ -221,9 +210,6 @@ namespace DradeNo {
                     "UserPrincipalName",
                     "WWWHomePage"
                 };
-                // The AD user and AD object steps also find their rows through SPUsers.Login, yet
-                // they run after that login is hashed. A login that ends in the original text no
-                // longer matches once it has been replaced.
                 var query = @"select aduv.* from 
                                 (
 	                                select distinct aduv.Id from [dbo].[ADUsersVersions] aduv 
@@ -255,6 +241,17 @@ namespace DradeNo {
                                 left join [dbo].[ADObjectsVersions] adov on adoId.Id = adov.Id";
                 UpdateTable(connect, query, fieldsSP,
                     "UPDATE [dbo].[ADObjectsVersions] SET [DistinguishedName] = @p1, [Name] = @p2, [DisplayName] = @p3, [CanonicalName] = @p4, [CommonName] = @p5, [Description] = @p6 WHERE ([Id] = @p7)", new[]{
+                    "Id"
+                }, login);
+
+                fieldsSP = new[] {
+                    "Login",
+                    "FormattedLogin"
+                };
+                // SPUsers comes after the SPUsers versions, AD user and AD object steps, whose
+                // queries find their rows through SPUsers.Login, which this step hashes.
+                UpdateTable(connect, "select * from [dbo].[SPUsers] WHERE [Login] like '%' + @login", fieldsSP,
+                    "UPDATE [dbo].[SPUsers] SET [Login] = @p1, [FormattedLogin] = @p2 WHERE ([Id] = @p3)", new[]{
                     "Id"
                 }, login);
 

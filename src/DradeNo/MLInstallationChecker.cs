@@ -6,7 +6,6 @@ using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using System.Net.NetworkInformation;
 using System.Xml;
-using MAPILab.SharePoint.Deploy;
 using MAPILab.SharePoint.Statistics.Administration;
 using MAPILab.SharePoint.Statistics.Common;
 using Microsoft.SharePoint;
@@ -62,9 +61,6 @@ namespace DradeNo
             SPFarm farm = SPFarm.Local;
 
             DataRow row = retval.NewRow();
-            // This flag is never set in this method, so the summary row always reads pass here
-            // whatever the feature rows show.
-            bool isFailFoundRow = false;
             row[CommonStrings.InstallTblMain] = CommonStrings.InstallFeatureDefinitions;
             foreach (string featureName in MLInstallationVars.featuresNames)
             {
@@ -80,7 +76,7 @@ namespace DradeNo
                 retval.Rows.Add(rowFeature);
             }
 
-            if (isFailFoundRow)
+            if (IsFailExist(retval))
             {
                 row[CommonStrings.InstallTblStatus] = CommonStrings.InstallFail;
             }

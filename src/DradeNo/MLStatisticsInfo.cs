@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
+using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 
 using MAPILab.SharePoint.Statistics.Administration;
@@ -624,8 +625,7 @@ namespace DradeNo
             
             row = res.NewRow();
             row[CommonStrings.GnrlInfTblAttribute] = CommonStrings.GnrlInfTimestamp;
-            // "hh" is the 12-hour clock with no AM/PM marker, so 14:05 and 02:05 print the same.
-            row[CommonStrings.GnrlInfTblValue] = DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+            row[CommonStrings.GnrlInfTblValue] = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
             res.Rows.Add(row);
 
             row = res.NewRow();

@@ -312,10 +312,9 @@ namespace DradeNo
 
         static void CreateWebConfigBackup(string pathToConfig)
         {
-            // The timestamp uses the 12-hour "hh" format with no AM/PM, so backups twelve hours
-            // apart, or two within the same second, get the same name. File.Copy then throws
-            // because overwrite is not allowed.
-            string backUpFileName = string.Format("{0}.{1}-{2}", pathToConfig, "har_backup", DateTime.Now.ToString("ddMMyyyyhhmmss"));
+            // Two backups within the same second get the same name; File.Copy then throws because
+            // overwrite is not allowed.
+            string backUpFileName = string.Format("{0}.{1}-{2}", pathToConfig, "har_backup", DateTime.Now.ToString("ddMMyyyyHHmmss"));
             File.Copy(pathToConfig, backUpFileName);
         }
         

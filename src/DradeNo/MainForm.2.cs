@@ -1,4 +1,3 @@
-using DradeNo.Properties;
 using MAPILab.SharePoint.CleanMissingDependencies.ItemReferences;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
@@ -144,8 +143,7 @@ namespace DradeNo
             KeyValuePair<string, string> info = new KeyValuePair<string, string>(CommonStrings.GnrlInfInstallVersion, MLStatisticsInfo.InstallVersion);
             pos += step;
             bw.ReportProgress(pos, info);
-            // "hh" is the 12-hour clock with no AM/PM marker, so 14:05 shows as 02:05.
-            info = new KeyValuePair<string, string>(CommonStrings.GnrlInfTimestamp, DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss"));
+            info = new KeyValuePair<string, string>(CommonStrings.GnrlInfTimestamp, DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
             pos += step;
             bw.ReportProgress(pos, info);
             info = new KeyValuePair<string, string>(CommonStrings.GnrlInfStatDbServer, MLStatisticsInfo.StatDbServer);

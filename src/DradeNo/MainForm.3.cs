@@ -381,10 +381,10 @@ namespace DradeNo
         private void installationGrid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
             DataGridView currentGrid = sender as DataGridView;
-            DataGridViewRow currentRow = currentGrid.Rows[e.RowIndex];
-
             if (e.RowIndex < 0)
                 return;
+
+            DataGridViewRow currentRow = currentGrid.Rows[e.RowIndex];
 
             if (e.ColumnIndex == currentGrid.Columns[CommonStrings.InstallTblSub].Index)
             {
@@ -670,7 +670,7 @@ namespace DradeNo
 
         private void createDbBtn_Click(object sender, EventArgs e)
         {
-            CreateDbForm dbForm = new CreateDbForm(this);
+            StatQueueDatabases dbForm = new StatQueueDatabases(this);
             // true opens the dialog for the statistics database. The other button passes false for
             // the queue database.
             dbForm.IsStatisticsDb = true;
@@ -679,7 +679,7 @@ namespace DradeNo
 
         private void createQDbBtn_Click(object sender, EventArgs e)
         {
-            CreateDbForm dbForm = new CreateDbForm(this);
+            StatQueueDatabases dbForm = new StatQueueDatabases(this);
             dbForm.IsStatisticsDb = false;
             dbForm.Show();
         }

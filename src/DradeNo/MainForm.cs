@@ -217,7 +217,7 @@ namespace DradeNo
             UlsLogTab.Text = InterfaceStrings.UlsLogTb;
             WebConfigTab.Text = InterfaceStrings.WebConfigModTb;
             MissingsTab.Text = InterfaceStrings.MissingTb;
-            DeploymentTab.Text = InterfaceStrings.ReportTb;
+            ReportTab.Text = InterfaceStrings.ReportTb;
             DeploymentTab.Text = InterfaceStrings.DataCollectionTb;
 
             GeneralInfoLbl.Text = InterfaceStrings.GenInfoLbl;
@@ -449,12 +449,12 @@ namespace DradeNo
 
         private void showHistoryJobs_click(object sender, EventArgs e)
         {
-            ActivateTimerJobsLoading();
             List<string> jobNames = GetSelectedJobsNames();
             if (jobNames.Count == 0)
             {
                 return;
             }
+            ActivateTimerJobsLoading();
             // The job names are passed as the worker argument. history_DoWork therefore works on a
             // snapshot taken on the UI thread and never reads the grid itself.
             BackgroundWorker bgWorker = new BackgroundWorker();

@@ -57,6 +57,14 @@ namespace DradeNo.Forms
             this.parent = mainForm;
         }
 
+        /// <summary>
+        /// Checks the statistics (true) or the queue (false) database radio button.
+        /// </summary>
+        public bool IsStatisticsDb
+        {
+            set { (value ? this.statDBRadioBtn : this.queueDBRadioBtn).Checked = true; }
+        }
+
         private bool isUpStatusAnimation = true;
         /// <summary>
         /// Bounces the bar in steps of 20 between Minimum and Maximum. With the default 0..100
@@ -93,9 +101,9 @@ namespace DradeNo.Forms
         private void StatQueueDatabases_Load(object sender, EventArgs e)
         {
             this.SetDBNames();
-            // Matches the designer defaults: Statistics DB is checked and Windows authentication
-            // is selected, so the login fields start disabled.
-            this.SetChosenDatabase(true, false);
+            // The checked database (Statistics DB unless IsStatisticsDb chose the queue) is enabled;
+            // Windows authentication is selected, so the login fields start disabled.
+            this.SetChosenDatabase(this.statDBRadioBtn.Checked, this.queueDBRadioBtn.Checked);
             this.SetAuthentificationEnable(false);
         }
 

@@ -348,13 +348,10 @@ namespace DradeNo.Infos
                                 writer.WriteAttributeString("name", field.Name);
 
                                 bool reportSecurityDataTypeCollectionField = field.FieldType == typeof(MLReportSecurityDataTypeCollection);
-                                // The cast to object[] only succeeds for arrays of reference
-                                // types; for other arrays it gives null and the values are not
-                                // written.
+                                // Elements of any array (strings, Guids) are joined by '&'.
                                 if (field.FieldType.IsArray)
                                 {
-                                    object[] arrayVal = val as object[];
-                                    string arrayValues = string.Join("&", arrayVal);
+                                    string arrayValues = string.Join("&", ((Array)val).Cast<object>());
                                     writer.WriteValue(arrayValues);
                                 }
                                 else if (reportSecurityDataTypeCollectionField)

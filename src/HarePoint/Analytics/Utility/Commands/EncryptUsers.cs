@@ -15,7 +15,7 @@ namespace HarePoint.Analytics.Utility.Commands
 
 		protected override void ProcessRecord()
 		{
-			MLUserEncryption.EncryptAllUsers();
+			DradeNo.MLEncryption.EncryptUserInfo();
 		}
 
 		protected override void EndProcessing()

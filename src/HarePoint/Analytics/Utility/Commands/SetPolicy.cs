@@ -71,7 +71,7 @@ namespace HarePoint.Analytics.Utility.Commands
         /// The listed names are the allowed values for -name; a value not listed here cannot reach
         /// the switch by its own case.
         /// </summary>
-        [CommandParameter("-name", true, 
+        [CommandParameter("-name", true, new string[] {
             showAnalyzeTab, 
             cacheLimit, 
             cacheExpiration,
@@ -117,7 +117,7 @@ namespace HarePoint.Analytics.Utility.Commands
             alternativeColorsForReports,
             collectADGroups,
             fillAreaCharts
-        )]
+        })]
         public string Name { get; set; }
 
         /// <summary>
@@ -151,10 +151,8 @@ namespace HarePoint.Analytics.Utility.Commands
                     case cacheLimit:
                         ExtractPolicy(Value, ref policies.cacheLimit);
                         break;
-                    // This name writes the same field as securitycacheexpiration, so the two names
-                    // set one value.
                     case cacheExpiration:
-                        ExtractPolicy(Value, ref policies.securityCacheExpiration);
+                        ExtractPolicy(Value, ref policies.cacheExpiration);
                         break;                   
 
                     case encryptUserInfo:

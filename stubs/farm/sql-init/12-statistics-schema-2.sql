@@ -1,0 +1,1 @@
+../15/MAPILab/SQL/StatDatabase_2.sql

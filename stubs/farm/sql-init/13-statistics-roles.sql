@@ -1,0 +1,1 @@
+../15/MAPILab/SQL/Roles.sql
