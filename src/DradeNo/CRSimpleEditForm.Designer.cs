@@ -132,7 +132,7 @@ namespace DradeNo
             this.MinimizeBox = false;
             this.Name = "CRSimpleEditForm";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Custom report";
             this.ResumeLayout(false);
             this.PerformLayout();

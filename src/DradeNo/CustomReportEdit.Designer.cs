@@ -102,8 +102,9 @@ namespace DradeNo
             this.MinimizeBox = false;
             this.Name = "CustomReportEdit";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Custom report";
+            this.Shown += new System.EventHandler(this.CustomReportEdit_Shown);
             this.buttonsPanel.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();

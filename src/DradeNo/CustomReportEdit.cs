@@ -29,6 +29,12 @@ namespace DradeNo
 
         public MLReportDefinition ReportDefinition { get; private set; }
 
+        private void CustomReportEdit_Shown(object sender, EventArgs e)
+        {
+            // The caret starts at the top instead of the whole text being selected.
+            this.xmlTxt.Select(0, 0);
+        }
+
         private void okBtn_Click(object sender, EventArgs e)
         {
             string xml = this.xmlTxt.Text.Trim();

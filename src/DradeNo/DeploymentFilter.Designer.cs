@@ -89,7 +89,7 @@ namespace DradeNo
             this.MinimizeBox = false;
             this.Name = "DeploymentFilter";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Filter site collections";
             this.ResumeLayout(false);
             this.PerformLayout();

@@ -91,7 +91,7 @@ namespace DradeNo
             this.ClientSize = new System.Drawing.Size(900, 450);
             this.Controls.Add(this.tableLayoutPanel1);
             this.Name = "JobHistoryForm";
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "JobHistoryForm";
             this.tableLayoutPanel1.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.HistroryGrid)).EndInit();

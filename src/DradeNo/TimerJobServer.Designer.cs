@@ -128,7 +128,7 @@ namespace DradeNo
             this.MinimizeBox = false;
             this.Name = "TimerJobServer";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Timer job server";
             this.tableLayoutPanel1.ResumeLayout(false);
             this.ResumeLayout(false);

@@ -76,7 +76,7 @@ public static class Server
     {
         using (var s = new Session(null, 0))
         {
-            foreach (string f in Directory.GetFiles(dir, "*.sql").OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal))
+            foreach (string f in Directory.GetFiles(dir, "*.sql").OrderBy(Path.GetFileName, StringComparer.Ordinal))
             {
                 string[] batches = Regex.Split(File.ReadAllText(f), @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
                 for (int b = 0; b < batches.Length; b++)
@@ -94,17 +94,11 @@ public static class Server
         }
     }
 
-    static int Register(string name)
+    static void Register(string name)
     {
         lock (Names)
         {
-            int i = Names.FindIndex(n => n.Equals(name, StringComparison.OrdinalIgnoreCase));
-            if (i < 0)
-            {
-                Names.Add(name);
-                i = Names.Count - 1;
-            }
-            return i + 1;
+            if (!Names.Contains(name, StringComparer.OrdinalIgnoreCase)) Names.Add(name);
         }
     }
 
@@ -117,11 +111,8 @@ public static class Server
         }
     }
 
-    public static int DbId(string name) => DbIds().Where(p => p.Key.Equals(name, StringComparison.OrdinalIgnoreCase)).Select(p => p.Value).FirstOrDefault();
-
     public static string DbPath(string name) => Path.Combine(Dir, name + ".db");
 
-    /// <summary>The database's own spelling, or null when there is no such database.</summary>
     public static string Find(string name)
     {
         if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) return null;

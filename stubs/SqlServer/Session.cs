@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -33,8 +32,11 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
-        db?.Dispose();
-        db = null;
+        lock (this)
+        {
+            db?.Dispose();
+            db = null;
+        }
     }
 
     /// <summary>Serves the connection; a reader thread queues messages and turns an attention into an interrupt.</summary>
@@ -79,7 +81,10 @@ public sealed class Session : IDisposable
     void Cancel()
     {
         attn = true;
-        db?.Interrupt();
+        lock (this)
+        {
+            db?.Interrupt();
+        }
     }
 
     Tuple<byte, byte, byte[]> Read()
@@ -190,8 +195,11 @@ public sealed class Session : IDisposable
         string real = Server.Find(name) ?? throw new SqlFault("Database '" + name + "' does not exist. Make sure that the name is entered correctly.", 911);
         string old = db?.Name ?? "master";
         var next = new Sqlite(Server.DbPath(real), real);
-        db?.Dispose();
-        db = next;
+        lock (this)
+        {
+            db?.Dispose();
+            db = next;
+        }
         if (req != null) req.Db = real;
         if (env) o.Env(1, real, old);
     }
@@ -204,26 +212,27 @@ public sealed class Session : IDisposable
             var r = new TdsIn(data);
             r.P = r.I32();
             if (type == 1) Guard(0xFD, () => RunBatch(r.Rest(), null, false));
-            while (type == 3 && r.More)
+            else Guard(0xFE, () =>
             {
-                int len = r.U16();
-                string proc = len == 0xFFFF ? (r.U16() == 10 ? "sp_executesql" : "sp_unknown") : r.Str(len);
-                r.U16();
-                var args = new List<KeyValuePair<string, object>>();
-                while (r.More && r.Peek != 0xFF && r.Peek != 0x80 && r.Peek != 0xFE)
+                while (r.More)
                 {
-                    string n = r.BStr();
-                    r.U8();
-                    args.Add(new KeyValuePair<string, object>(n, r.Value()));
-                }
-                if (r.More) r.U8();
-                if (Guard(0xFE, () => Proc(proc, args, true)))
-                {
+                    int len = r.U16();
+                    string proc = len == 0xFFFF ? (r.U16() == 10 ? "sp_executesql" : "sp_unknown") : r.Str(len);
+                    r.U16();
+                    var args = new List<KeyValuePair<string, object>>();
+                    while (r.More && r.Peek != 0xFF && r.Peek != 0x80 && r.Peek != 0xFE)
+                    {
+                        string n = r.BStr();
+                        r.U8();
+                        args.Add(new KeyValuePair<string, object>(n, r.Value()));
+                    }
+                    if (r.More) r.U8();
+                    Proc(proc, args, true);
                     o.U8(0x79);
                     o.I32(0);
                     o.Done(0xFE, 0, 0, 0);
                 }
-            }
+            });
         }
         finally
         {
@@ -234,7 +243,6 @@ public sealed class Session : IDisposable
         else Send();
     }
 
-    /// <summary>Runs the action; a failure becomes an ERROR token and a DONE with the error bit.</summary>
     bool Guard(byte done, Action a)
     {
         try
@@ -320,7 +328,6 @@ public sealed class Session : IDisposable
         }
     }
 
-    /// <summary>EXEC [sys.]name arg, @p = arg, ...</summary>
     void Exec(List<Tok> st, Dictionary<string, object> prms)
     {
         int i = 2;
@@ -335,12 +342,9 @@ public sealed class Session : IDisposable
                 key = st[i].T;
                 i += 2;
             }
-            bool neg = st[i].IsOp("-");
-            Tok t = st[neg ? ++i : i];
-            i++;
-            object v = t.K == K.Str ? t.T : t.K == K.Var ? Param(prms, t.T) : t.Is("NULL") ? null : t.K != K.Num ? t.T
-                : t.T.Contains(".") ? (object)double.Parse(t.T, CultureInfo.InvariantCulture) : long.Parse(t.T);
-            args.Add(new KeyValuePair<string, object>(key, neg ? (v is long l ? -l : -(double)v) : v));
+            Tok t = st[i++];
+            object v = t.K == K.Var ? Param(prms, t.T) : t.Is("NULL") ? null : t.K == K.Num ? long.Parse(t.T) : (object)t.T;
+            args.Add(new KeyValuePair<string, object>(key, v));
             if (i < st.Count && st[i].IsOp(",")) i++;
         }
         Proc(name, args, false);
@@ -396,11 +400,10 @@ public sealed class Session : IDisposable
             + "command nvarchar(32) COLLATE NOCASE, blocking_session_id int, wait_type nvarchar(60) COLLATE NOCASE, reads bigint, writes bigint)");
         foreach (Request q in Server.Requests.Values)
         {
-            db.Exec("INSERT INTO temp.__dm_exec_requests VALUES (?, ?, ?, 'running', ?, 0, NULL, ?, ?)", q.Session, Server.DbId(q.Db), q.Start, q.Command, q.Reads, q.Writes);
+            db.Exec("INSERT INTO temp.__dm_exec_requests VALUES (?, ?, ?, 'running', ?, 0, NULL, ?, ?)", q.Session, Server.DbIds()[q.Db], q.Start, q.Command, q.Reads, q.Writes);
         }
     }
 
-    /// <summary>Runs one SQLite statement and writes its result set or its row count.</summary>
     void Run(string sql, Dictionary<string, object> prms, string verb, byte done)
     {
         IntPtr stmt = db.Prepare(sql);

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 
 namespace SqlServer;
 
-/// <summary>A failure that goes back to the client as a TDS ERROR token.</summary>
 public class SqlFault : Exception
 {
     public int Number;
@@ -104,7 +103,6 @@ public sealed class Sqlite : IDisposable
         return stmt;
     }
 
-    /// <summary>Steps a statement: true on a row; throws the SQLite message on failure.</summary>
     public bool Step(IntPtr stmt)
     {
         int rc = sqlite3_step(stmt);
@@ -112,7 +110,6 @@ public sealed class Sqlite : IDisposable
         throw new SqlFault(Marshal.PtrToStringUni(sqlite3_errmsg16(db)));
     }
 
-    /// <summary>Runs a statement with positional parameters and returns its rows.</summary>
     public List<object[]> Query(string sql, params object[] args)
     {
         var rows = new List<object[]>();
@@ -143,7 +140,6 @@ public sealed class Sqlite : IDisposable
     public static string ColTable(IntPtr stmt, int i) => Str(sqlite3_column_table_name16(stmt, i));
     public static string ColOrigin(IntPtr stmt, int i) => Str(sqlite3_column_origin_name16(stmt, i));
 
-    /// <summary>A table column's NOT NULL, primary key and autoincrement flags.</summary>
     public bool ColumnInfo(string table, string column, out bool notNull, out bool pk, out bool autoinc)
     {
         IntPtr t, c;
@@ -155,7 +151,6 @@ public sealed class Sqlite : IDisposable
         return ok;
     }
 
-    /// <summary>A column's value as long, double, string, byte[] or null.</summary>
     public static object Value(IntPtr stmt, int i)
     {
         switch (sqlite3_column_type(stmt, i))
@@ -171,7 +166,6 @@ public sealed class Sqlite : IDisposable
         }
     }
 
-    /// <summary>Binds a parameter value: numbers as numbers, blobs as blobs, the rest as text (Tsql.Text).</summary>
     public static void Bind(IntPtr stmt, int i, object v)
     {
         if (v == null || v is DBNull) sqlite3_bind_null(stmt, i);

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace SqlServer;
 
-public enum Ty { Int1, Int2, Int4, Int8, Bit, Float, DateTime, Guid, NVarChar, VarBinary }
+public enum Ty { Int4, Int8, Bit, Float, DateTime, Guid, NVarChar, VarBinary }
 
 /// <summary>A result column: name, TDS type, origin; turns SQLite values into the type's CLR values.</summary>
 public class Col
@@ -27,10 +27,8 @@ public class Col
         int len;
         switch (b)
         {
-            case "int": case "integer": Type = Ty.Int4; break;
+            case "int": case "integer": case "smallint": case "tinyint": Type = Ty.Int4; break;
             case "bigint": Type = Ty.Int8; break;
-            case "smallint": Type = Ty.Int2; break;
-            case "tinyint": Type = Ty.Int1; break;
             case "bit": Type = Ty.Bit; break;
             case "float": case "real": case "double": case "decimal": case "numeric": case "money": Type = Ty.Float; break;
             case "datetime": case "smalldatetime": case "datetime2": case "date": Type = Ty.DateTime; break;
@@ -64,7 +62,7 @@ public class Col
         {
             switch (Type)
             {
-                case Ty.Int1: case Ty.Int2: case Ty.Int4: case Ty.Int8: return v is long ? v : v is double f ? (long)f : long.Parse((string)v, inv);
+                case Ty.Int4: case Ty.Int8: return v is long ? v : v is double f ? (long)f : long.Parse((string)v, inv);
                 case Ty.Bit: return v is string s ? s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase) : System.Convert.ToDouble(v) != 0;
                 case Ty.Float: return System.Convert.ToDouble(v, inv);
                 case Ty.DateTime: return Sqlite.ParseDate((string)v, out dt) ? (object)dt : throw new FormatException();
@@ -80,7 +78,6 @@ public class Col
     }
 }
 
-/// <summary>Reads a request message.</summary>
 public class TdsIn
 {
     readonly byte[] b;
@@ -100,7 +97,6 @@ public class TdsIn
     public string Rest() => Str((b.Length - P) / 2);
     public string At(int field) => Encoding.Unicode.GetString(b, BitConverter.ToUInt16(b, field), BitConverter.ToUInt16(b, field + 2) * 2);
 
-    /// <summary>One RPC parameter's TYPE_INFO and value, as a CLR value (null for NULL).</summary>
     public object Value()
     {
         byte t = U8();
@@ -116,16 +112,6 @@ public class TdsIn
                     if (t == 0x6D) return n == 4 ? BitConverter.ToSingle(v, 0) : BitConverter.ToDouble(v, 0);
                     if (t == 0x6F) return Day.AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) * 10 / 3.0));
                     return n == 1 ? v[0] : n == 2 ? BitConverter.ToInt16(v, 0) : n == 4 ? BitConverter.ToInt32(v, 0) : BitConverter.ToInt64(v, 0);
-                }
-            case 0x6A: case 0x6C:
-                {
-                    U16();
-                    byte scale = U8();
-                    int n = U8();
-                    if (n == 0) return null;
-                    bool neg = U8() == 0;
-                    var m = Bytes(n - 1).Concat(new byte[16]).ToArray();
-                    return new decimal(BitConverter.ToInt32(m, 0), BitConverter.ToInt32(m, 4), BitConverter.ToInt32(m, 8), neg, scale);
                 }
             case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
                 {
@@ -161,13 +147,12 @@ public class TdsIn
         : (object)(t == 0xE7 || t == 0xEF || t == 0x63 ? Encoding.Unicode : Encoding.GetEncoding(1252)).GetString(d);
 }
 
-/// <summary>Builds a response message and sends it in packets.</summary>
 public class TdsOut
 {
     public MemoryStream M = new MemoryStream();
     int lastDone = -1;
     public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
-    static readonly byte[] FixedType = { 0x30, 0x34, 0x38, 0x7F, 0x32, 0x3E, 0x3D }, NullType = { 0x26, 0x26, 0x26, 0x26, 0x68, 0x6D, 0x6F, 0x24 }, Size = { 1, 2, 4, 8, 1, 8, 8, 16 };
+    static readonly byte[] FixedType = { 0x38, 0x7F, 0x32, 0x3E, 0x3D }, NullType = { 0x26, 0x26, 0x68, 0x6D, 0x6F, 0x24 }, Size = { 4, 8, 1, 8, 8, 16 };
 
     public bool HasDone => lastDone >= 0;
     public void U8(int v) => M.WriteByte((byte)v);
@@ -178,7 +163,6 @@ public class TdsOut
     public void BStr(string s) { U8(s.Length); Raw(Encoding.Unicode.GetBytes(s)); }
     public void UStr(string s) { U16(s.Length); Raw(Encoding.Unicode.GetBytes(s)); }
 
-    /// <summary>A token with a 16-bit length: the action writes the body.</summary>
     public void Token(byte token, Action body)
     {
         U8(token);

@@ -27,7 +27,6 @@ public class Tok
     public string Sql => K == K.Ident ? "\"" + T.Replace("\"", "\"\"") + "\"" : K == K.Str ? Tsql.Lit(T) : T;
 }
 
-/// <summary>What a rewrite needs from the session, and what it tells back.</summary>
 public class Ctx
 {
     public string Db;
@@ -65,16 +64,7 @@ public static class Tsql
             int st = i;
             if (char.IsWhiteSpace(c)) i++;
             else if (c == '-' && at(i + 1) == '-') while (i < n && s[i] != '\n') i++;
-            else if (c == '/' && at(i + 1) == '*')
-            {
-                for (int depth = 0; ;)
-                {
-                    if (s[i] == '/' && at(i + 1) == '*') { depth++; i += 2; }
-                    else if (s[i] == '*' && at(i + 1) == '/') { depth--; i += 2; }
-                    else i++;
-                    if (depth == 0 || i >= n) break;
-                }
-            }
+            else if (c == '/' && at(i + 1) == '*') i = s.IndexOf("*/", i + 2) is int e && e >= 0 ? e + 2 : n;
             else if (c == '\'' || c == '[' || c == '"' || ((c == 'N' || c == 'n') && at(i + 1) == '\''))
             {
                 if (c == 'N' || c == 'n') c = s[++i];
@@ -104,7 +94,6 @@ public static class Tsql
         return r;
     }
 
-    /// <summary>Splits a batch at semicolons and at keywords that begin a new statement.</summary>
     public static List<List<Tok>> Split(List<Tok> toks)
     {
         var res = new List<List<Tok>>();
@@ -153,19 +142,17 @@ public static class Tsql
 
     public static string Join(IEnumerable<Tok> t) => string.Join(" ", t.Select(x => x.Sql));
 
-    /// <summary>Rewrites one statement for SQLite.</summary>
     public static string Rewrite(List<Tok> src, Ctx c)
     {
         var t = Generic(src, c);
         Top(t);
         if (t[0].Is("DECLARE") || t[0].Is("CREATE") && t.Count > 2 && t[1].Is("TABLE")) return CreateTable(t, t[0].Is("DECLARE") ? 1 : 2, c);
-        if (t[0].Is("CREATE", "ALTER")) Clean(t);
         if (t[0].Is("ALTER") && t.Count > 3 && t[3].Is("ADD")) return Join(t.Take(4)) + " " + Join(Column(t.Skip(4).ToList(), out _, out _));
         if (t[0].Is("UPDATE")) UpdateFrom(t);
         return Join(t);
     }
 
-    /// <summary>dbo. prefixes, system views, GETDATE, DB_NAME, DB_ID, table variables, COLLATE, (max), + with a string literal.</summary>
+    /// <summary>dbo. prefixes, system views, GETDATE, DB_NAME, DB_ID, table variables, (max), + with a string literal.</summary>
     static List<Tok> Generic(List<Tok> s, Ctx c)
     {
         var r = new List<Tok>();
@@ -183,8 +170,8 @@ public static class Tsql
             else if (t.Named("INFORMATION_SCHEMA") && dotted && nx2.Named("TABLES"))
             {
                 r.Add(Raw(ref i, 2, "(SELECT " + Lit(c.Db) + " COLLATE NOCASE AS TABLE_CATALOG, 'dbo' COLLATE NOCASE AS TABLE_SCHEMA, name COLLATE NOCASE AS TABLE_NAME, "
-                    + "(CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END) COLLATE NOCASE AS TABLE_TYPE FROM main.sqlite_master "
-                    + "WHERE type IN ('table','view') AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_%' ESCAPE '!')"));
+                    + "'BASE TABLE' COLLATE NOCASE AS TABLE_TYPE FROM main.sqlite_master "
+                    + "WHERE type = 'table' AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_%' ESCAPE '!')"));
             }
             else if (t.Is("GETDATE") && nx.IsOp("(") && nx2.IsOp(")")) r.Add(Raw(ref i, 2, "(strftime('%Y-%m-%d %H:%M:%S','now','localtime'))"));
             else if (t.Is("DB_NAME", "DB_ID") && nx.IsOp("("))
@@ -199,11 +186,6 @@ public static class Tsql
                 r.Add(Raw(ref i, e - i, name ? "(" + sql + " COLLATE NOCASE)" : sql));
             }
             else if (t.K == K.Var && c.TableVars.Contains(t.T, StringComparer.OrdinalIgnoreCase)) r.Add(new Tok(K.Ident, t.T));
-            else if (t.Is("COLLATE") && nx.IsName)
-            {
-                string cn = nx.T.ToUpperInvariant();
-                r.Add(Raw(ref i, 1, cn.Contains("_CS") || cn.Contains("BIN") ? "COLLATE BINARY" : "COLLATE NOCASE"));
-            }
             else if (t.Is("nvarchar", "varchar", "varbinary") && nx.IsOp("(") && nx2.Is("max"))
             {
                 r.Add(t);
@@ -237,27 +219,9 @@ public static class Tsql
         }
     }
 
-    /// <summary>Drops storage options SQLite lacks: CLUSTERED, WITH (...), INCLUDE (...), ON [PRIMARY], TEXTIMAGE_ON.</summary>
-    static void Clean(List<Tok> t)
-    {
-        for (int i = 0; i < t.Count; i++)
-        {
-            bool next = i + 1 < t.Count;
-            if (t[i].Is("CLUSTERED", "NONCLUSTERED")) t.RemoveAt(i--);
-            else if (t[i].Is("WITH", "INCLUDE") && next && t[i + 1].IsOp("("))
-            {
-                t.RemoveRange(i, Close(t, i + 1) - i + 1);
-                i--;
-            }
-            else if ((t[i].Is("TEXTIMAGE_ON") || t[i].Is("ON") && (i > 0 && t[i - 1].IsOp(")") || next && t[i + 1].Named("PRIMARY")))
-                && next && t[i + 1].IsName && !t[i + 1].Is("DELETE", "UPDATE")) t.RemoveRange(i--, 2);
-        }
-    }
-
     /// <summary>CREATE TABLE name (...) or DECLARE @t TABLE (...): column types, NOCASE text, DT dates, IDENTITY keys.</summary>
     static string CreateTable(List<Tok> t, int nameAt, Ctx c)
     {
-        Clean(t);
         bool temp = t[0].Is("DECLARE");
         string name = t[nameAt].T;
         int open = t.FindIndex(nameAt, x => x.IsOp("(")), end = Close(t, open);
@@ -314,7 +278,7 @@ public static class Tsql
     {
         ident = pk = false;
         string type = it.Count > 1 ? it[1].T.ToLowerInvariant() : "";
-        bool text = TextTypes.Contains(type), date = DateTypes.Contains(type), collate = it.Any(x => x.K == K.Raw && x.T.StartsWith("COLLATE"));
+        bool text = TextTypes.Contains(type), date = DateTypes.Contains(type), collate = it.Any(x => x.Is("COLLATE"));
         var r = new List<Tok>();
         for (int i = 0; i < it.Count; i++)
         {

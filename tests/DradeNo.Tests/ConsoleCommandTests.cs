@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DradeNo.Tests
 {
-    /// <summary>The commands of CommandsService, each run on a fresh sample farm, checked in farm.xml, the files and the database.</summary>
+    /// <summary>Each command of CommandsService on a fresh sample farm.</summary>
     public class ConsoleCommandTests
     {
         [Fact]
@@ -339,7 +339,7 @@ namespace DradeNo.Tests
             return logins;
         }
 
-        /// <summary>The token the add-on's encryption writes: the first 8 hex digits of the value's MD5, in brackets.</summary>
+        /// <summary>The encryption's token: the first 8 hex digits of the MD5.</summary>
         static string Token(string value)
         {
             using (var md5 = MD5.Create())

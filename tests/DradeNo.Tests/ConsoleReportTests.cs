@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DradeNo.Tests
 {
-    /// <summary>-help and -report: each part written to a file (or a document library) and read back.</summary>
+    /// <summary>-help and each part of -report.</summary>
     public class ConsoleReportTests
     {
         [Fact]
@@ -255,25 +255,16 @@ namespace DradeNo.Tests
             return line.Select(c => c.Trim()).ToArray();
         }
 
-        static string Cell(string report, string first)
-        {
-            return Cells(report, first)[1];
-        }
+        static string Cell(string report, string first) => Cells(report, first)[1];
 
-        static XDocument Xml(Farm farm)
-        {
-            return XDocument.Load(farm.PathOf("farm.xml"));
-        }
+        static XDocument Xml(Farm farm) => XDocument.Load(farm.PathOf("farm.xml"));
 
         static IEnumerable<XElement> Objects(XDocument xml, string type)
         {
             return xml.Root.Elements("Object").Where(o => ((string)o.Attribute("Type")).Split(',')[0].EndsWith("." + type));
         }
 
-        static string Name(XDocument xml, string type)
-        {
-            return (string)Objects(xml, type).Single().Attribute("Name");
-        }
+        static string Name(XDocument xml, string type) => (string)Objects(xml, type).Single().Attribute("Name");
 
         static XElement Modification(string name, string path, string owner)
         {

@@ -124,7 +124,7 @@ namespace DradeNo.Forms
             this.MinimizeBox = false;
             this.Name = "UnknownSitesForm";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Unknown sites";
             this.sitesPanel.ResumeLayout(false);
             this.buttonsPanel.ResumeLayout(false);

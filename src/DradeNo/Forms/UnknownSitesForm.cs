@@ -21,7 +21,8 @@ namespace DradeNo.Forms
             this.unknownSites = unknownSites;
             this.Result = new List<MLSiteAssociationResult>();
 
-            this.sitesPanel.RowCount = unknownSites.Count + 1;
+            // One row per site below the header, then a filler row that takes the spare height.
+            this.sitesPanel.RowCount = unknownSites.Count + 2;
             for (int i = 0; i < unknownSites.Count; i++)
             {
                 Label siteLbl = new Label();
@@ -33,6 +34,7 @@ namespace DradeNo.Forms
                 ComboBox choice = new ComboBox();
                 choice.Dock = DockStyle.Fill;
                 choice.DropDownStyle = ComboBoxStyle.DropDownList;
+                choice.Name = "newSiteCmbBx" + i;
                 choice.Items.Add(Unmapped);
                 choice.Items.AddRange(unusedSiteCollections.ToArray());
                 choice.SelectedIndex = 0;
@@ -42,6 +44,7 @@ namespace DradeNo.Forms
                 this.sitesPanel.Controls.Add(siteLbl, 0, i + 1);
                 this.sitesPanel.Controls.Add(choice, 1, i + 1);
             }
+            this.sitesPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
         }
 
         public List<MLSiteAssociationResult> Result { get; private set; }
