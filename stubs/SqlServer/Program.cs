@@ -117,6 +117,7 @@ public static class Server
     {
         if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) return null;
         string f = Directory.GetFiles(Dir, "*.db").FirstOrDefault(x => Path.GetFileNameWithoutExtension(x).Equals(name, StringComparison.OrdinalIgnoreCase));
+        if (f != null) Register(Path.GetFileNameWithoutExtension(f));
         return f == null ? null : Path.GetFileNameWithoutExtension(f);
     }
 

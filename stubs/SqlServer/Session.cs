@@ -281,7 +281,7 @@ public sealed class Session : IDisposable
     void Statement(List<Tok> st, Dictionary<string, object> prms, Ctx c, byte done)
     {
         string w = st[0].T.ToUpperInvariant();
-        if (req != null) req.Command = w == "EXEC" ? "EXECUTE" : w;
+        if (req != null) req.Command = w == "EXEC" ? "EXECUTE" : w == "WITH" ? "SELECT" : w;
         c.Db = db.Name;
         c.NeedRequests = false;
         c.Identity = null;
