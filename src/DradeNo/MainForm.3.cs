@@ -393,10 +393,9 @@ namespace DradeNo
                 // seen.
                 if (String.IsNullOrEmpty(e.Value.ToString()))
                 {
-                    Font currentFont;
-                    if (currentRow.HasDefaultCellStyle)
-                        currentFont = currentRow.DefaultCellStyle.Font;
-                    else currentFont = currentRow.InheritedStyle.Font;
+                    // A row style set by the status colouring below has no font of its own.
+                    Font currentFont = (currentRow.HasDefaultCellStyle ? currentRow.DefaultCellStyle.Font : null)
+                        ?? currentRow.InheritedStyle.Font ?? currentGrid.Font;
 
                     currentRow.DefaultCellStyle.Font = new Font(currentFont, FontStyle.Bold);
                 }
@@ -726,7 +725,7 @@ namespace DradeNo
             var entry = historyEntries.OrderByDescending(x => x.StartTime).FirstOrDefault();
                         
             long size = 0;
-            string[] logs = MLULSLogsInfo.GetUlsLogFilesForDates(entry.ServerName, entry.StartTime, entry.EndTime, out size);
+            string[] logs = MLULSLogsInfo.GetUlsLogFilesForDates(entry.ServerName, entry.StartTime.ToLocalTime(), entry.EndTime.ToLocalTime(), out size);
 
             // Result is left null when the log files add up to zero bytes, so no save dialog is
             // offered.
