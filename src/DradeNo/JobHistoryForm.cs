@@ -18,14 +18,10 @@ namespace DradeNo
 
         private void exportBtn_Click(object sender, EventArgs e)
         {
-            // An empty history gives no file; SaveStringToCsv asks for the file name and reports
-            // where the file went.
+            // An empty history gives no CSV and no file; SaveStringToCsv asks for the file name
+            // and reports where the file went.
             StringBuilder csv = Helper.GetCSVFromDataGridView(this.HistroryGrid);
-            if (csv == null || this.HistroryGrid.Rows.Count == 0)
-            {
-                return;
-            }
-            Helper.SaveStringToCsv(csv.ToString());
+            Helper.SaveStringToCsv(csv?.ToString());
         }
 
         private void closeBtn_Click(object sender, EventArgs e)

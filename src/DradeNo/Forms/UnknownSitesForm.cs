@@ -50,17 +50,22 @@ namespace DradeNo.Forms
         public List<MLSiteAssociationResult> Result { get; private set; }
 
         /// <summary>
-        /// The caller shows this dialog from a BackgroundWorker. The dialog is then run on the
-        /// thread of the caller's window, owned by it, and this thread waits for the answer.
+        /// The caller shows this dialog from a BackgroundWorker and only reads Result afterwards.
+        /// The dialog therefore runs on the thread of the caller's window, owned by it, while this
+        /// thread waits, and it is disposed there when it closes (Mono's finalizers cannot free
+        /// the windows of a form that is left to the garbage collector).
         /// </summary>
         public new DialogResult ShowDialog()
         {
             Form owner = Application.OpenForms.OfType<StatQueueDatabases>().LastOrDefault();
-            if (owner != null && owner.InvokeRequired)
+            Func<DialogResult> show = () =>
             {
-                return (DialogResult)owner.Invoke(new Func<DialogResult>(() => base.ShowDialog(owner)));
-            }
-            return base.ShowDialog();
+                using (this)
+                {
+                    return owner != null ? base.ShowDialog(owner) : base.ShowDialog();
+                }
+            };
+            return owner != null && owner.InvokeRequired ? (DialogResult)owner.Invoke(show) : show();
         }
 
         private void okBtn_Click(object sender, EventArgs e)
