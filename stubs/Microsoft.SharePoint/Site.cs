@@ -157,7 +157,7 @@ namespace Microsoft.SharePoint
             this.folder = folder;
         }
 
-        public SPFile Add(string urlOfFile, Stream file, bool overwrite)
+        public void Add(string urlOfFile, Stream file, bool overwrite)
         {
             var path = Path.Combine(folder, Path.GetFileName(urlOfFile));
             if (!overwrite && File.Exists(path))
@@ -169,14 +169,6 @@ namespace Microsoft.SharePoint
             {
                 file.CopyTo(target);
             }
-            return new SPFile();
-        }
-    }
-
-    public class SPFile
-    {
-        internal SPFile()
-        {
         }
     }
 

@@ -281,16 +281,16 @@ public sealed class Session : IDisposable
     void Statement(List<Tok> st, Dictionary<string, object> prms, Ctx c, byte done)
     {
         string w = st[0].T.ToUpperInvariant();
-        if (req != null) req.Command = w == "EXEC" ? "EXECUTE" : w == "WITH" ? "SELECT" : w;
+        if (req != null) req.Command = w == "EXEC" ? "EXECUTE" : w;
         c.Db = db.Name;
         c.NeedRequests = false;
         c.Identity = null;
         bool create = w == "CREATE" && st.Count > 2;
         if (w == "USE" && st.Count > 1) Use(st[1].T, true);
         else if (create && st[1].Is("DATABASE")) Server.CreateDb(st[2].T);
-        else if (w == "GRANT" || w == "DENY" || w == "REVOKE" || create && st[1].Is("ROLE")) { }
+        else if (w == "GRANT" || create && st[1].Is("ROLE")) { }
         else if (w == "SET") Set(st);
-        else if (w == "EXEC" || w == "EXECUTE") Exec(st, prms);
+        else if (w == "EXEC") Exec(st);
         else if (w == "DECLARE")
         {
             if (st.Count < 4 || st[1].K != K.Var || !st[2].Is("TABLE")) throw new SqlFault("Only table variables can be declared on this server.");
@@ -328,11 +328,9 @@ public sealed class Session : IDisposable
         }
     }
 
-    void Exec(List<Tok> st, Dictionary<string, object> prms)
+    void Exec(List<Tok> st)
     {
         int i = 2;
-        string name = st[1].T;
-        for (; i + 1 < st.Count && st[i].IsOp("."); i += 2) name += "." + st[i + 1].T;
         var args = new List<KeyValuePair<string, object>>();
         while (i < st.Count)
         {
@@ -343,11 +341,11 @@ public sealed class Session : IDisposable
                 i += 2;
             }
             Tok t = st[i++];
-            object v = t.K == K.Var ? Param(prms, t.T) : t.Is("NULL") ? null : t.K == K.Num ? long.Parse(t.T) : (object)t.T;
+            object v = t.K == K.Num ? long.Parse(t.T) : (object)t.T;
             args.Add(new KeyValuePair<string, object>(key, v));
             if (i < st.Count && st[i].IsOp(",")) i++;
         }
-        Proc(name, args, false);
+        Proc(st[1].T, args, false);
     }
 
     static object Param(Dictionary<string, object> prms, string name)
@@ -359,7 +357,7 @@ public sealed class Session : IDisposable
 
     void Proc(string name, List<KeyValuePair<string, object>> args, bool rpc)
     {
-        string p = name.Split('.').Last().Trim('[', ']').ToLowerInvariant();
+        string p = name.ToLowerInvariant();
         if (p == "sp_executesql")
         {
             // SET options made inside sp_executesql end with it, as on SQL Server.
@@ -380,8 +378,7 @@ public sealed class Session : IDisposable
         {
             // Database extended properties (class 0), as sys.extended_properties lists them.
             string[] keys = { "@name", "@value", "@level0type" };
-            Func<int, object> arg = k => args.Where(a => a.Key.Equals(keys[k], StringComparison.OrdinalIgnoreCase)).Select(a => a.Value)
-                .DefaultIfEmpty(k < args.Count && args[k].Key == "" ? args[k].Value : null).First();
+            Func<int, object> arg = k => args.FirstOrDefault(a => a.Key.Equals(keys[k], StringComparison.OrdinalIgnoreCase)).Value;
             if (arg(2) != null || args.Count > 3) throw new SqlFault("Only database extended properties (no level0type) are supported by this server.");
             string n = Convert.ToString(arg(0));
             bool exists = db.Query("SELECT 1 FROM __extended_properties WHERE class = 0 AND name = ?", n).Count > 0;
@@ -389,7 +386,7 @@ public sealed class Session : IDisposable
             if (p[3] == 'u' && !exists) throw new SqlFault("Property cannot be updated or deleted. Property '" + n + "' does not exist for 'object specified'.", 15217);
             db.Exec(exists ? "UPDATE __extended_properties SET value = ?2 WHERE class = 0 AND name = ?1" : "INSERT INTO __extended_properties VALUES (0, 'DATABASE', 0, 0, ?1, ?2)", n, arg(1));
         }
-        else if (p != "sp_addrolemember") throw new SqlFault("Could not find stored procedure '" + name + "'.", 2812);
+        else throw new SqlFault("Could not find stored procedure '" + name + "'.", 2812);
     }
 
     /// <summary>sys.dm_exec_requests: the requests this server is executing now.</summary>

@@ -45,8 +45,6 @@ public sealed class Sqlite : IDisposable
     [DllImport(L)] static extern long sqlite3_column_int64(IntPtr stmt, int i);
     [DllImport(L)] static extern double sqlite3_column_double(IntPtr stmt, int i);
     [DllImport(L)] static extern IntPtr sqlite3_column_text16(IntPtr stmt, int i);
-    [DllImport(L)] static extern IntPtr sqlite3_column_blob(IntPtr stmt, int i);
-    [DllImport(L)] static extern int sqlite3_column_bytes(IntPtr stmt, int i);
     [DllImport(L)] static extern int sqlite3_column_bytes16(IntPtr stmt, int i);
     [DllImport(L)] public static extern int sqlite3_bind_parameter_count(IntPtr stmt);
     [DllImport(L)] static extern IntPtr sqlite3_bind_parameter_name(IntPtr stmt, int i);
@@ -54,7 +52,6 @@ public sealed class Sqlite : IDisposable
     [DllImport(L)] static extern int sqlite3_bind_double(IntPtr stmt, int i, double v);
     [DllImport(L)] static extern int sqlite3_bind_null(IntPtr stmt, int i);
     [DllImport(L)] static extern int sqlite3_bind_text16(IntPtr stmt, int i, [MarshalAs(W)] string v, int n, IntPtr free);
-    [DllImport(L)] static extern int sqlite3_bind_blob(IntPtr stmt, int i, byte[] v, int n, IntPtr free);
     [DllImport(L)] static extern int sqlite3_table_column_metadata(IntPtr db, string dbName, string table, string column,
         out IntPtr type, out IntPtr coll, out int notNull, out int pk, out int autoinc);
 
@@ -158,10 +155,6 @@ public sealed class Sqlite : IDisposable
             case 1: return sqlite3_column_int64(stmt, i);
             case 2: return sqlite3_column_double(stmt, i);
             case 3: return Marshal.PtrToStringUni(sqlite3_column_text16(stmt, i), sqlite3_column_bytes16(stmt, i) / 2);
-            case 4:
-                var b = new byte[sqlite3_column_bytes(stmt, i)];
-                if (b.Length > 0) Marshal.Copy(sqlite3_column_blob(stmt, i), b, 0, b.Length);
-                return b;
             default: return null;
         }
     }
@@ -171,7 +164,6 @@ public sealed class Sqlite : IDisposable
         if (v == null || v is DBNull) sqlite3_bind_null(stmt, i);
         else if (v is long || v is int || v is short || v is byte || v is bool) sqlite3_bind_int64(stmt, i, Convert.ToInt64(v));
         else if (v is double || v is float || v is decimal) sqlite3_bind_double(stmt, i, Convert.ToDouble(v));
-        else if (v is byte[] b) sqlite3_bind_blob(stmt, i, b, b.Length, new IntPtr(-1));
         else
         {
             string s = Tsql.Text(v);

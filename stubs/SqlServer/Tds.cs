@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace SqlServer;
 
-public enum Ty { Int4, Int8, Bit, Float, DateTime, Guid, NVarChar, VarBinary }
+public enum Ty { Int4, Int8, Float, DateTime, Guid, NVarChar }
 
 /// <summary>A result column: name, TDS type, origin; turns SQLite values into the type's CLR values.</summary>
 public class Col
@@ -27,24 +27,21 @@ public class Col
         int len;
         switch (b)
         {
-            case "int": case "integer": case "smallint": case "tinyint": Type = Ty.Int4; break;
+            case "int": case "integer": Type = Ty.Int4; break;
             case "bigint": Type = Ty.Int8; break;
-            case "bit": Type = Ty.Bit; break;
-            case "float": case "real": case "double": case "decimal": case "numeric": case "money": Type = Ty.Float; break;
-            case "datetime": case "smalldatetime": case "datetime2": case "date": Type = Ty.DateTime; break;
+            case "float": Type = Ty.Float; break;
+            case "datetime": Type = Ty.DateTime; break;
             case "uniqueidentifier": Type = Ty.Guid; break;
-            case "varbinary": case "binary": case "image": case "blob": Type = Ty.VarBinary; break;
             case "":
                 if (vals.All(v => v is long)) Type = vals.All(v => (long)v == (int)(long)v) ? Ty.Int4 : Ty.Int8;
                 else if (vals.All(v => v is long || v is double)) Type = Ty.Float;
-                else if (vals.All(v => v is byte[])) Type = Ty.VarBinary;
                 else if (vals.All(v => v is string x && Regex.IsMatch(x, @"^\d{4}-\d\d-\d\d( \d\d:\d\d:\d\d(\.\d+)?)?$"))) Type = Ty.DateTime;
                 else Type = Ty.NVarChar;
                 Len = 4000;
                 break;
             default:
                 Type = Ty.NVarChar;
-                Len = b == "sysname" ? 128 : d.Contains("(") && int.TryParse(d.Split('(', ')')[1], out len) && len <= 4000 ? len : -1;
+                Len = d.Contains("(") && int.TryParse(d.Split('(', ')')[1], out len) && len <= 4000 ? len : -1;
                 break;
         }
         foreach (var r in rows)
@@ -63,12 +60,10 @@ public class Col
             switch (Type)
             {
                 case Ty.Int4: case Ty.Int8: return v is long ? v : v is double f ? (long)f : long.Parse((string)v, inv);
-                case Ty.Bit: return v is string s ? s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase) : System.Convert.ToDouble(v) != 0;
                 case Ty.Float: return System.Convert.ToDouble(v, inv);
                 case Ty.DateTime: return Sqlite.ParseDate((string)v, out dt) ? (object)dt : throw new FormatException();
-                case Ty.Guid: return v is byte[] g ? new Guid(g) : Guid.Parse((string)v);
-                case Ty.VarBinary: return v as byte[] ?? Encoding.UTF8.GetBytes(Tsql.Text(v));
-                default: return v is double f2 ? f2.ToString("R", inv) : v is byte[] bs ? BitConverter.ToString(bs).Replace("-", "") : Tsql.Text(v);
+                case Ty.Guid: return Guid.Parse((string)v);
+                default: return v is double f2 ? f2.ToString("R", inv) : Tsql.Text(v);
             }
         }
         catch (Exception)
@@ -113,10 +108,10 @@ public class TdsIn
                     if (t == 0x6F) return Day.AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) * 10 / 3.0));
                     return n == 1 ? v[0] : n == 2 ? BitConverter.ToInt16(v, 0) : n == 4 ? BitConverter.ToInt32(v, 0) : BitConverter.ToInt64(v, 0);
                 }
-            case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
+            case 0xE7:
                 {
                     int max = U16();
-                    if (t != 0xA5 && t != 0xAD) Bytes(5);
+                    Bytes(5);
                     byte[] d;
                     if (max < 0xFFFF)
                     {
@@ -130,21 +125,11 @@ public class TdsIn
                         for (int n = I32(); n > 0; n = I32()) ms.Write(Bytes(n), 0, n);
                         d = ms.ToArray();
                     }
-                    return Decode(d, t);
-                }
-            case 0x63: case 0x23: case 0x22:
-                {
-                    I32();
-                    if (t != 0x22) Bytes(5);
-                    int n = I32();
-                    return Decode(n < 0 ? null : Bytes(n), t);
+                    return d == null ? null : Encoding.Unicode.GetString(d);
                 }
             default: throw new SqlFault("Parameter type 0x" + t.ToString("X2") + " is not supported by this server.");
         }
     }
-
-    static object Decode(byte[] d, byte t) => d == null || t == 0xA5 || t == 0xAD || t == 0x22 ? d
-        : (object)(t == 0xE7 || t == 0xEF || t == 0x63 ? Encoding.Unicode : Encoding.GetEncoding(1252)).GetString(d);
 }
 
 public class TdsOut
@@ -152,7 +137,7 @@ public class TdsOut
     public MemoryStream M = new MemoryStream();
     int lastDone = -1;
     public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
-    static readonly byte[] FixedType = { 0x38, 0x7F, 0x32, 0x3E, 0x3D }, NullType = { 0x26, 0x26, 0x68, 0x6D, 0x6F, 0x24 }, Size = { 4, 8, 1, 8, 8, 16 };
+    static readonly byte[] FixedType = { 0x38, 0x7F, 0x3E, 0x3D }, NullType = { 0x26, 0x26, 0x6D, 0x6F, 0x24 }, Size = { 4, 8, 8, 8, 16 };
 
     public bool HasDone => lastDone >= 0;
     public void U8(int v) => M.WriteByte((byte)v);
@@ -222,11 +207,6 @@ public class TdsOut
                 U16(c.Len < 0 ? 0xFFFF : c.Len * 2);
                 Raw(Collation);
             }
-            else if (c.Type == Ty.VarBinary)
-            {
-                U8(0xA5);
-                U16(0xFFFF);
-            }
             else
             {
                 U8(NullType[t]);
@@ -274,7 +254,6 @@ public class TdsOut
             if (!Fixed(c)) U8(Size[t]);
             switch (c.Type)
             {
-                case Ty.Bit: U8((bool)v ? 1 : 0); break;
                 case Ty.Float: I64(BitConverter.DoubleToInt64Bits((double)v)); break;
                 case Ty.Guid: Raw(((Guid)v).ToByteArray()); break;
                 case Ty.DateTime:
@@ -286,7 +265,7 @@ public class TdsOut
             }
             return;
         }
-        byte[] b = v == null ? null : v as byte[] ?? Encoding.Unicode.GetBytes((string)v);
+        byte[] b = v == null ? null : Encoding.Unicode.GetBytes((string)v);
         if (c.Len >= 0)
         {
             U16(b == null ? 0xFFFF : b.Length);

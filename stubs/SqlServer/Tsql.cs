@@ -37,12 +37,9 @@ public class Ctx
 
 public static class Tsql
 {
-    static readonly string[] Starts = { "SELECT", "INSERT", "UPDATE", "DELETE", "CREATE", "ALTER", "DROP", "DECLARE", "USE", "SET", "EXEC", "EXECUTE",
-        "GRANT", "DENY", "REVOKE", "WITH", "TRUNCATE", "PRINT", "BEGIN", "COMMIT", "ROLLBACK" };
-    static readonly string[] Continues = { "(", ",", "UNION", "ALL", "EXCEPT", "INTERSECT", "AS", "ON", "GRANT", "DENY", "REVOKE", "FOR", "AFTER", "WITH", "EXISTS", "IN" };
-    static readonly string[] TextTypes = { "nvarchar", "varchar", "nchar", "char", "text", "ntext", "sysname", "uniqueidentifier", "xml" };
-    static readonly string[] DateTypes = { "datetime", "smalldatetime", "datetime2", "date" };
-    static readonly string[] Joins = { "INNER", "LEFT", "RIGHT", "JOIN", "CROSS", "FULL", "OUTER", "ON" };
+    static readonly string[] Starts = { "SELECT", "INSERT", "UPDATE", "DELETE", "CREATE", "ALTER", "DECLARE", "USE", "SET", "EXEC", "GRANT" };
+    static readonly string[] Continues = { "(", ",", "AS", "ON", "GRANT" };
+    static readonly string[] TextTypes = { "nvarchar", "uniqueidentifier", "xml" };
 
     public static string Lit(string s) => "'" + (s ?? "").Replace("'", "''") + "'";
 
@@ -124,10 +121,8 @@ public static class Tsql
     {
         Tok t = toks[i], prev = cur[cur.Count - 1], first = cur[0];
         if (prev.K == K.Op ? Continues.Contains(prev.T) : prev.Is(Continues)) return true;
-        if (t.Is("SELECT")) return first.Is("INSERT", "WITH") && !seenSelect;
-        if (t.Is("SET")) return (first.Is("UPDATE") && !seenSet) || first.Is("ALTER") || prev.Is("DELETE", "UPDATE");
-        if (t.Is("DROP")) return first.Is("ALTER");
-        return t.Is("WITH") && !(i + 2 < toks.Count && toks[i + 1].IsName && toks[i + 2].Is("AS"));
+        if (t.Is("SELECT")) return first.Is("INSERT") && !seenSelect;
+        return t.Is("SET") && first.Is("UPDATE") && !seenSet;
     }
 
     static int Close(List<Tok> t, int open)
@@ -148,11 +143,10 @@ public static class Tsql
         Top(t);
         if (t[0].Is("DECLARE") || t[0].Is("CREATE") && t.Count > 2 && t[1].Is("TABLE")) return CreateTable(t, t[0].Is("DECLARE") ? 1 : 2, c);
         if (t[0].Is("ALTER") && t.Count > 3 && t[3].Is("ADD")) return Join(t.Take(4)) + " " + Join(Column(t.Skip(4).ToList(), out _, out _));
-        if (t[0].Is("UPDATE")) UpdateFrom(t);
         return Join(t);
     }
 
-    /// <summary>dbo. prefixes, system views, GETDATE, DB_NAME, DB_ID, table variables, (max), + with a string literal.</summary>
+    /// <summary>dbo. prefixes, system views, DB_NAME, DB_ID, table variables, (max), + with a string literal.</summary>
     static List<Tok> Generic(List<Tok> s, Ctx c)
     {
         var r = new List<Tok>();
@@ -173,7 +167,6 @@ public static class Tsql
                     + "'BASE TABLE' COLLATE NOCASE AS TABLE_TYPE FROM main.sqlite_master "
                     + "WHERE type = 'table' AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_%' ESCAPE '!')"));
             }
-            else if (t.Is("GETDATE") && nx.IsOp("(") && nx2.IsOp(")")) r.Add(Raw(ref i, 2, "(strftime('%Y-%m-%d %H:%M:%S','now','localtime'))"));
             else if (t.Is("DB_NAME", "DB_ID") && nx.IsOp("("))
             {
                 // Database names and ids as this server numbers them (master 1, user databases from 5 on).
@@ -186,7 +179,7 @@ public static class Tsql
                 r.Add(Raw(ref i, e - i, name ? "(" + sql + " COLLATE NOCASE)" : sql));
             }
             else if (t.K == K.Var && c.TableVars.Contains(t.T, StringComparer.OrdinalIgnoreCase)) r.Add(new Tok(K.Ident, t.T));
-            else if (t.Is("nvarchar", "varchar", "varbinary") && nx.IsOp("(") && nx2.Is("max"))
+            else if (t.Is("nvarchar") && nx.IsOp("(") && nx2.Is("max"))
             {
                 r.Add(t);
                 i += 3;
@@ -203,16 +196,15 @@ public static class Tsql
         return new Tok(K.Raw, sql);
     }
 
-    /// <summary>SELECT [DISTINCT] TOP n ... becomes SELECT ... LIMIT n at the end of that SELECT.</summary>
+    /// <summary>SELECT TOP n ... becomes SELECT ... LIMIT n at the end of that SELECT.</summary>
     static void Top(List<Tok> t)
     {
         for (int i = 0; i < t.Count; i++)
         {
-            int j = i + 1 < t.Count && t[i + 1].Is("DISTINCT", "ALL") ? i + 2 : i + 1;
+            int j = i + 1;
             if (!t[i].Is("SELECT") || j + 1 >= t.Count || !t[j].Is("TOP")) continue;
-            bool paren = t[j + 1].IsOp("(");
-            string n = t[j + (paren ? 2 : 1)].T;
-            t.RemoveRange(j, paren ? 4 : 2);
+            string n = t[j + 1].T;
+            t.RemoveRange(j, 2);
             int k = i;
             for (int d = 0; k < t.Count && (d += t[k].IsOp("(") ? 1 : t[k].IsOp(")") ? -1 : 0) >= 0; k++) { }
             t.Insert(k, new Tok(K.Raw, "LIMIT " + n));
@@ -237,11 +229,10 @@ public static class Tsql
         for (int k = 0; k < items.Count; k++)
         {
             var it = items[k];
-            int s = it[0].Is("CONSTRAINT") ? 2 : 0;
-            if (it[s].Is("PRIMARY", "UNIQUE", "FOREIGN", "CHECK", "INDEX"))
+            if (it[0].Is("PRIMARY"))
             {
-                var cols = it.Skip(s + 3).TakeWhile(x => !x.IsOp(")")).Where(x => !x.Is("ASC", "DESC")).ToList();
-                if (it[s].Is("PRIMARY") && cols.Count == 1)
+                var cols = it.Skip(3).TakeWhile(x => !x.IsOp(")")).ToList();
+                if (cols.Count == 1)
                 {
                     pkCol = cols[0].T;
                     pkItem = k;
@@ -263,9 +254,8 @@ public static class Tsql
             // An IDENTITY key becomes SQLite's INTEGER PRIMARY KEY AUTOINCREMENT; __identity keeps its T-SQL type.
             var col = items[idItem];
             int p = col.FindIndex(x => x.Is("PRIMARY"));
-            if (p >= 0) col.RemoveRange(p, p + 2 < col.Count && col[p + 2].Is("ASC", "DESC") ? 3 : 2);
+            if (p >= 0) col.RemoveRange(p, 2);
             col[1] = new Tok(K.Word, "INTEGER");
-            if (col.Count > 2 && col[2].IsOp("(")) col.RemoveRange(2, Close(col, 2) - 1);
             col.Add(new Tok(K.Raw, "PRIMARY KEY AUTOINCREMENT"));
             if (pkItem >= 0) items.RemoveAt(pkItem);
             if (!temp) c.Identity = new[] { name, idCol, idType };
@@ -278,7 +268,7 @@ public static class Tsql
     {
         ident = pk = false;
         string type = it.Count > 1 ? it[1].T.ToLowerInvariant() : "";
-        bool text = TextTypes.Contains(type), date = DateTypes.Contains(type), collate = it.Any(x => x.Is("COLLATE"));
+        bool text = TextTypes.Contains(type), date = type == "datetime", collate = it.Any(x => x.Is("COLLATE"));
         var r = new List<Tok>();
         for (int i = 0; i < it.Count; i++)
         {
@@ -302,48 +292,5 @@ public static class Tsql
             }
         }
         return r;
-    }
-
-    /// <summary>UPDATE x SET ... FROM T [AS] x JOIN ... ON c: the target leaves FROM and its join condition moves to WHERE.</summary>
-    static void UpdateFrom(List<Tok> t)
-    {
-        int set = -1, from = -1, where = t.Count;
-        for (int i = 0, d = 0; i < t.Count; i++)
-        {
-            d += t[i].IsOp("(") ? 1 : t[i].IsOp(")") ? -1 : 0;
-            if (d != 0) continue;
-            if (set < 0 && t[i].Is("SET")) set = i;
-            else if (set >= 0 && from < 0 && t[i].Is("FROM")) from = i;
-            else if (from >= 0 && where == t.Count && t[i].Is("WHERE")) where = i;
-        }
-        if (from < 0) return;
-        int p = from + 2;
-        if (p < where && t[p].Is("AS")) p++;
-        string alias = p < where && t[p].IsName && !t[p].Is(Joins) ? t[p++].T : null;
-        if (!t[from + 1].Named(t[1].T) && !t[1].Named(alias ?? "")) return;
-        var rest = t.GetRange(p, where - p);
-        var cond = new List<Tok>();
-        if (rest.Count > 0 && rest[0].IsOp(",")) rest.RemoveAt(0);
-        else if (rest.Count > 0)
-        {
-            int j = rest.FindIndex(x => x.Is("JOIN")), on = rest.FindIndex(x => x.Is("ON")), e = on + 1;
-            if (j < 0 || on < 0) return;
-            for (int d = 0; e < rest.Count && !(d == 0 && rest[e].Is(Joins) && !rest[e].Is("ON")); e++) d += rest[e].IsOp("(") ? 1 : rest[e].IsOp(")") ? -1 : 0;
-            cond = rest.GetRange(on + 1, e - on - 1);
-            rest.RemoveRange(on, e - on);
-            rest.RemoveRange(0, j + 1);
-        }
-        var assigns = t.GetRange(set + 1, from - set - 1);
-        for (int i = 0; i + 3 < assigns.Count; i++)
-        {
-            if (assigns[i].IsName && assigns[i + 1].IsOp(".") && assigns[i + 3].IsOp("=") && (i == 0 || assigns[i - 1].IsOp(","))) assigns.RemoveRange(i, 2);
-        }
-        var w = t.Skip(where + 1).ToList();
-        var r = new List<Tok> { t[0], new Tok(K.Raw, t[from + 1].Sql + (alias != null ? " AS " + new Tok(K.Ident, alias).Sql : "")), t[set] };
-        r.AddRange(assigns);
-        if (rest.Count > 0) r.Add(new Tok(K.Raw, "FROM " + Join(rest)));
-        if (cond.Count > 0 || w.Count > 0) r.Add(new Tok(K.Raw, "WHERE " + (cond.Count > 0 && w.Count > 0 ? "(" + Join(cond) + ") AND (" + Join(w) + ")" : Join(cond.Count > 0 ? cond : w))));
-        t.Clear();
-        t.AddRange(r);
     }
 }

@@ -54,12 +54,9 @@ namespace System.Management.Automation
 
     public class PSSnapInInfo
     {
-        internal PSSnapInInfo(string name)
+        internal PSSnapInInfo()
         {
-            Name = name;
         }
-
-        public string Name { get; }
     }
 
     public class RuntimeException : Exception

@@ -77,7 +77,7 @@ namespace System.Management.Automation.Runspaces
                 if (attr != null && !t.IsAbstract && typeof(Cmdlet).IsAssignableFrom(t))
                     Cmdlets[attr.VerbName + "-" + attr.NounName] = t;
             }
-            return new PSSnapInInfo(name);
+            return new PSSnapInInfo();
         }
     }
 
@@ -143,8 +143,6 @@ namespace System.Management.Automation.Runspaces
                 else
                     elements[elements.Count - 1].Add(t);
             }
-            if (elements.Count == 1 && elements[0].Count == 0)
-                return new List<object>();
             if (elements.Any(e => e.Count == 0))
                 throw new ParseException("An empty pipe element is not allowed.");
 
@@ -188,38 +186,21 @@ namespace System.Management.Automation.Runspaces
                 if (t.Kind != Kind.Word || !t.Text.StartsWith("-") || t.Text.Length < 2)
                     throw new ParameterBindingException($"A positional parameter cannot be found that accepts argument '{t.Text}'.");
                 string name = t.Text.Substring(1);
-                var matches = parameters.Where(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase)).ToList();
-                if (matches.Count == 0)
-                    matches = parameters.Where(p => p.Name.StartsWith(name, StringComparison.OrdinalIgnoreCase)).ToList();
-                if (matches.Count != 1)
-                    throw new ParameterBindingException(matches.Count == 0
-                        ? $"A parameter cannot be found that matches parameter name '{name}'."
-                        : $"Parameter cannot be processed because the parameter name '{name}' is ambiguous.");
-                PropertyInfo prop = matches[0];
+                PropertyInfo prop = parameters.FirstOrDefault(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase))
+                    ?? throw new ParameterBindingException($"A parameter cannot be found that matches parameter name '{name}'.");
                 if (i + 1 >= e.Count || e[i + 1].Kind == Kind.Block || (e[i + 1].Kind == Kind.Word && e[i + 1].Text.StartsWith("-")))
                     throw new ParameterBindingException($"Missing an argument for parameter '{prop.Name}'. Specify a parameter of type '{prop.PropertyType}' and try again.");
                 string value = e[++i].Text;
                 try
                 {
-                    prop.SetValue(cmdlet, Convert(value, prop.PropertyType));
+                    // Compiled cmdlets convert string arguments with the current culture (unlike casts in scripts).
+                    prop.SetValue(cmdlet, prop.PropertyType == typeof(DateTime) ? DateTime.Parse(value, CultureInfo.CurrentCulture) : (object)value);
                 }
-                catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is ArgumentException || ex is OverflowException)
+                catch (FormatException ex)
                 {
                     throw new ParameterBindingException($"Cannot bind parameter '{prop.Name}'. Cannot convert value \"{value}\" to type \"{prop.PropertyType}\". Error: \"{ex.Message}\"", ex);
                 }
             }
-        }
-
-        // Compiled cmdlets convert string arguments with the current culture (unlike casts in scripts).
-        static object Convert(string value, Type type)
-        {
-            if (type == typeof(string))
-                return value;
-            if (type == typeof(DateTime))
-                return DateTime.Parse(value, CultureInfo.CurrentCulture);
-            if (type.IsEnum)
-                return Enum.Parse(type, value, true);
-            return System.Convert.ChangeType(value, type, CultureInfo.CurrentCulture);
         }
 
         // Comparisons joined by -and / -or, equal precedence, left to right.
@@ -255,11 +236,7 @@ namespace System.Management.Automation.Runspaces
             switch (op.ToLowerInvariant())
             {
                 case "-eq":
-                    return o =>
-                    {
-                        object a = l(o), b = r(o);
-                        return a == null || b == null ? a == b : string.Equals(Str(a), Str(b), StringComparison.OrdinalIgnoreCase);
-                    };
+                    return o => string.Equals(Str(l(o)), Str(r(o)), StringComparison.OrdinalIgnoreCase);
                 case "-like":
                     return o => Wildcard(Str(r(o))).IsMatch(Str(l(o)));
                 default:
@@ -267,31 +244,15 @@ namespace System.Management.Automation.Runspaces
             }
         }
 
-        // $_, $_.Property(.Property...), $null, or a literal.
+        // "a string" or $_.Property.
         static Func<object, object> Operand(Token t)
         {
             if (t.Kind == Kind.String)
                 return o => t.Text;
-            if (t.Kind != Kind.Word)
-                throw new ParseException($"Unexpected token '{t.Text}' in expression or statement.");
-            if (t.Text.Equals("$null", StringComparison.OrdinalIgnoreCase))
-                return o => null;
-            if (!t.Text.StartsWith("$"))
-                return o => t.Text;
             string[] path = t.Text.Split('.');
-            if (path[0] != "$_")
-                throw new ParseException($"Unsupported variable '{path[0]}'.");
-            return o =>
-            {
-                foreach (string name in path.Skip(1))
-                {
-                    if (o is PSObject ps)
-                        o = ps.ImmediateBaseObject;
-                    PropertyInfo p = o?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                    o = p?.GetValue(o);
-                }
-                return o is PSObject w ? w.ImmediateBaseObject : o;
-            };
+            if (t.Kind != Kind.Word || path.Length != 2 || path[0] != "$_")
+                throw new ParseException($"Unexpected token '{t.Text}' in expression or statement.");
+            return o => o.GetType().GetProperty(path[1], BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)?.GetValue(o);
         }
 
         static string Str(object o)
@@ -323,40 +284,27 @@ namespace System.Management.Automation.Runspaces
                     tokens.Add(new Token { Kind = Kind.Pipe, Text = "|" });
                     i++;
                 }
-                else if (c == '"' || c == '\'')
+                else if (c == '"')
                 {
-                    var sb = new StringBuilder();
-                    for (i++; ; i++)
-                    {
-                        if (i >= s.Length)
-                            throw new ParseException("The string is missing the terminator: " + c);
-                        if (s[i] == c && i + 1 < s.Length && s[i + 1] == c)
-                            sb.Append(s[++i]);
-                        else if (s[i] == c)
-                            break;
-                        else if (c == '"' && s[i] == '`' && i + 1 < s.Length)
-                            sb.Append(s[++i]);
-                        else
-                            sb.Append(s[i]);
-                    }
-                    i++;
-                    tokens.Add(new Token { Kind = Kind.String, Text = sb.ToString() });
+                    int end = s.IndexOf('"', i + 1);
+                    if (end < 0)
+                        throw new ParseException("The string is missing the terminator: \"");
+                    tokens.Add(new Token { Kind = Kind.String, Text = s.Substring(i + 1, end - i - 1) });
+                    i = end + 1;
                 }
                 else if (c == '{')
                 {
                     int start = ++i, depth = 1;
-                    char quote = '\0';
+                    bool quoted = false;
                     for (; depth > 0; i++)
                     {
                         if (i >= s.Length)
                             throw new ParseException("Missing closing '}' in statement block.");
-                        if (quote != '\0')
-                            quote = s[i] == quote ? '\0' : quote;
-                        else if (s[i] == '"' || s[i] == '\'')
-                            quote = s[i];
-                        else if (s[i] == '{')
+                        if (s[i] == '"')
+                            quoted = !quoted;
+                        else if (!quoted && s[i] == '{')
                             depth++;
-                        else if (s[i] == '}')
+                        else if (!quoted && s[i] == '}')
                             depth--;
                     }
                     tokens.Add(new Token { Kind = Kind.Block, Text = s.Substring(start, i - start - 1) });
@@ -368,7 +316,7 @@ namespace System.Management.Automation.Runspaces
                 else
                 {
                     int start = i;
-                    while (i < s.Length && !char.IsWhiteSpace(s[i]) && "|\"'{};()".IndexOf(s[i]) < 0)
+                    while (i < s.Length && !char.IsWhiteSpace(s[i]) && "|\"{};()".IndexOf(s[i]) < 0)
                         i++;
                     tokens.Add(new Token { Kind = Kind.Word, Text = s.Substring(start, i - start) });
                 }

@@ -101,8 +101,6 @@ namespace System.Management
             CheckCreate(methodName);
             var p = new ManagementBaseObject();
             p.Properties["CommandLine"] = null;
-            p.Properties["CurrentDirectory"] = null;
-            p.Properties["ProcessStartupInformation"] = null;
             return p;
         }
 
@@ -112,8 +110,7 @@ namespace System.Management
             CheckCreate(methodName);
             var result = new ManagementBaseObject();
             result.Properties["ProcessId"] = null;
-            string commandLine = (string)inParameters?["CommandLine"];
-            Match m = Regex.Match(commandLine ?? "", @"^\s*(?:""([^""]*)""|(\S+))\s*(.*)$");
+            Match m = Regex.Match((string)inParameters["CommandLine"] ?? "", @"^\s*(?:""([^""]*)""|(\S+))\s*(.*)$");
             if (!m.Success)
             {
                 result.Properties["returnValue"] = 21u; // invalid parameter
@@ -121,19 +118,16 @@ namespace System.Management
             }
             string file = m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value, args = m.Groups[3].Value;
             bool exe = file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase);
-            string found = exe || file.Contains("/") ? file
-                : (Environment.GetEnvironmentVariable("PATH") ?? "").Split(':').Select(d => System.IO.Path.Combine(d, file)).FirstOrDefault(File.Exists);
-            if (found == null || !File.Exists(found))
+            if (!File.Exists(file))
             {
                 result.Properties["returnValue"] = 9u; // path not found
                 return result;
             }
             // The process gets no console, as one created through WMI: its input and output go
             // nowhere. A .exe runs under mono.
-            var psi = new ProcessStartInfo("/bin/sh", $"-c 'exec \"$@\" </dev/null >/dev/null 2>&1' sh {(exe ? "mono " : "")}\"{found}\" {args}")
+            var psi = new ProcessStartInfo("/bin/sh", $"-c 'exec \"$@\" </dev/null >/dev/null 2>&1' sh {(exe ? "mono " : "")}\"{file}\" {args}")
             {
                 UseShellExecute = false,
-                WorkingDirectory = (string)inParameters["CurrentDirectory"] ?? Environment.CurrentDirectory,
             };
             result.Properties["ProcessId"] = (uint)Process.Start(psi).Id;
             result.Properties["returnValue"] = 0u;
@@ -166,8 +160,6 @@ namespace System.Management
         {
             this.items = items;
         }
-
-        public int Count => items.Count;
 
         public IEnumerator GetEnumerator()
         {

@@ -13,14 +13,6 @@ namespace System.ServiceProcess
         StartPending = 2,
         StopPending = 3,
         Running = 4,
-        ContinuePending = 5,
-        PausePending = 6,
-        Paused = 7,
-    }
-
-    public class TimeoutException : SystemException
-    {
-        public TimeoutException(string message) : base(message) { }
     }
 
     /// <summary>
@@ -41,11 +33,6 @@ namespace System.ServiceProcess
 
         public ServiceControllerStatus Status => status ?? (status = Read()).Value;
 
-        public void Refresh()
-        {
-            status = null;
-        }
-
         public void Stop()
         {
             if (Change(ServiceControllerStatus.Running, ServiceControllerStatus.StopPending) == null)
@@ -60,20 +47,8 @@ namespace System.ServiceProcess
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus)
         {
-            WaitForStatus(desiredStatus, TimeSpan.MaxValue);
-        }
-
-        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
-        {
-            DateTime start = DateTime.UtcNow;
-            Refresh();
-            while (Status != desiredStatus)
-            {
-                if (timeout != TimeSpan.MaxValue && DateTime.UtcNow - start > timeout)
-                    throw new TimeoutException("Time out has expired and the operation has not been completed.");
+            while ((status = Read()) != desiredStatus)
                 Thread.Sleep(250);
-                Refresh();
-            }
         }
 
         ServiceControllerStatus Read()

@@ -8,7 +8,7 @@ using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Administration
 {
-    public enum SPServerRole { Invalid, WebFrontEnd, Application, SingleServer }
+    public enum SPServerRole { Invalid, Application, SingleServer }
 
     public class SPFarm : SPPersistedObject
     {
@@ -291,7 +291,7 @@ namespace Microsoft.SharePoint.Administration
 
         public static SPDiagnosticsService Local => SPFarm.Local?.GetChild<SPDiagnosticsService>();
 
-        /// <summary>The ULS folder; a relative path is resolved against SP_FARM_HOME, %VARIABLES% are left as they are.</summary>
-        public string LogLocation => string.IsNullOrEmpty(m_LogLocation) || m_LogLocation.StartsWith("%") ? m_LogLocation : FarmStore.Resolve(m_LogLocation);
+        /// <summary>The ULS folder; a relative path is resolved against SP_FARM_HOME.</summary>
+        public string LogLocation => string.IsNullOrEmpty(m_LogLocation) ? m_LogLocation : FarmStore.Resolve(m_LogLocation);
     }
 }

@@ -16,7 +16,7 @@ namespace Microsoft.SharePoint.Administration
     {
     }
 
-    public enum SPObjectStatus { Online, Disabled, Offline, Unprovisioning, Provisioning, Upgrading }
+    public enum SPObjectStatus { Online, Disabled, Offline }
 
     /// <summary>A farm object: one element of farm.xml, one instance per process.</summary>
     public class SPPersistedObject
@@ -24,7 +24,6 @@ namespace Microsoft.SharePoint.Administration
         internal FarmStore store;
         internal Guid parentId;
         private Guid id;
-        private string displayName;
 
         protected SPPersistedObject()
         {
@@ -49,7 +48,7 @@ namespace Microsoft.SharePoint.Administration
 
         public string Name { get; set; } = string.Empty;
 
-        public virtual string DisplayName => string.IsNullOrEmpty(displayName) ? Name : displayName;
+        public virtual string DisplayName => Name;
 
         public long Version { get; private set; }
 
@@ -88,11 +87,10 @@ namespace Microsoft.SharePoint.Administration
 
         public override string ToString() => DisplayName;
 
-        internal void SetBase(Guid id, string name, string displayName, Guid parentId, long version, SPObjectStatus status, FarmStore store)
+        internal void SetBase(Guid id, string name, Guid parentId, long version, SPObjectStatus status, FarmStore store)
         {
             this.id = id;
             Name = name;
-            this.displayName = displayName;
             this.parentId = parentId;
             Version = version;
             Status = status;
@@ -105,7 +103,6 @@ namespace Microsoft.SharePoint.Administration
             e.SetAttributeValue("Type", FarmStore.TypeName(GetType()));
             e.SetAttributeValue("Id", id);
             e.SetAttributeValue("Name", Name ?? string.Empty);
-            e.SetAttributeValue("DisplayName", displayName);
             e.SetAttributeValue("Parent", parentId == Guid.Empty ? null : (object)parentId);
             e.SetAttributeValue("Version", Version);
             e.SetAttributeValue("Status", Status == SPObjectStatus.Online ? null : (object)Status);
@@ -191,7 +188,7 @@ namespace Microsoft.SharePoint.Administration
                 }
                 var o = (SPPersistedObject)Activator.CreateInstance(type, true);
                 var status = (string)e.Attribute("Status");
-                o.SetBase(Guid.Parse((string)e.Attribute("Id")), (string)e.Attribute("Name") ?? string.Empty, (string)e.Attribute("DisplayName"),
+                o.SetBase(Guid.Parse((string)e.Attribute("Id")), (string)e.Attribute("Name") ?? string.Empty,
                     e.Attribute("Parent") == null ? Guid.Empty : Guid.Parse((string)e.Attribute("Parent")),
                     (long?)e.Attribute("Version") ?? 0, status == null ? SPObjectStatus.Online : (SPObjectStatus)Enum.Parse(typeof(SPObjectStatus), status, true), this);
                 objects.Add(o);
@@ -365,8 +362,7 @@ namespace Microsoft.SharePoint.Administration
 
         private static bool IsScalar(Type t)
         {
-            t = Nullable.GetUnderlyingType(t) ?? t;
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(Guid) || t == typeof(DateTime) || t == typeof(TimeSpan) || t == typeof(decimal);
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(Guid) || t == typeof(DateTime);
         }
 
         private static Type ItemType(Type t)
@@ -400,8 +396,7 @@ namespace Microsoft.SharePoint.Administration
             {
                 e.Value = v is bool b ? (b ? "true" : "false")
                     : v is DateTime d ? d.ToString("o", CultureInfo.InvariantCulture)
-                    : v is TimeSpan s ? s.ToString("c", CultureInfo.InvariantCulture)
-                    : v is IFormattable fm ? fm.ToString(v is float || v is double ? "R" : null, CultureInfo.InvariantCulture) : v.ToString();
+                    : v is IFormattable fm ? fm.ToString(null, CultureInfo.InvariantCulture) : v.ToString();
             }
             else
             {
@@ -435,7 +430,7 @@ namespace Microsoft.SharePoint.Administration
             {
                 return e.Value.Trim().Length == 0 ? null : objects.FirstOrDefault(o => o.Id == Guid.Parse(e.Value.Trim()));
             }
-            var t = Nullable.GetUnderlyingType(declared) ?? declared;
+            var t = declared;
             if (IsScalar(t))
             {
                 var s = e.Value;
@@ -443,7 +438,6 @@ namespace Microsoft.SharePoint.Administration
                     : t.IsEnum ? Enum.Parse(t, s, true)
                     : t == typeof(Guid) ? Guid.Parse(s)
                     : t == typeof(DateTime) ? DateTime.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind)
-                    : t == typeof(TimeSpan) ? TimeSpan.Parse(s, CultureInfo.InvariantCulture)
                     : Convert.ChangeType(s.Trim(), t, CultureInfo.InvariantCulture);
             }
             if (e.Attribute("Type") != null)

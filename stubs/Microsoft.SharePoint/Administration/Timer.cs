@@ -7,9 +7,9 @@ using System.Linq;
 
 namespace Microsoft.SharePoint.Administration
 {
-    public enum SPJobLockType { None, ContentDatabase, Job }
+    public enum SPJobLockType { None, Job }
 
-    public enum SPRunningJobStatus { Initialized, Failed, Aborted, Succeeded, Paused }
+    public enum SPRunningJobStatus { Failed, Succeeded }
 
     public class SPTimerService : SPService
     {
@@ -213,9 +213,7 @@ namespace Microsoft.SharePoint.Administration
 
     public abstract class SPSchedule
     {
-        public virtual string Description => GetType().Name;
-
-        internal static string Time(int hour, int minute) => string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", hour, minute);
+        public abstract string Description { get; }
     }
 
     public class SPOneTimeSchedule : SPSchedule
@@ -231,8 +229,6 @@ namespace Microsoft.SharePoint.Administration
         {
             m_Time = time;
         }
-
-        public DateTime Time => m_Time;
 
         public override string Description => "One time at " + m_Time.ToString(CultureInfo.InvariantCulture);
     }
@@ -260,30 +256,6 @@ namespace Microsoft.SharePoint.Administration
         [Persisted]
         public int BeginMinute;
 
-        public override string Description => "Daily at " + Time(BeginHour, BeginMinute);
-    }
-
-    public class SPWeeklySchedule : SPSchedule
-    {
-        [Persisted]
-        public DayOfWeek BeginDayOfWeek;
-        [Persisted]
-        public int BeginHour;
-        [Persisted]
-        public int BeginMinute;
-
-        public override string Description => string.Format("Weekly on {0} at {1}", BeginDayOfWeek, Time(BeginHour, BeginMinute));
-    }
-
-    public class SPMonthlySchedule : SPSchedule
-    {
-        [Persisted]
-        public int BeginDay = 1;
-        [Persisted]
-        public int BeginHour;
-        [Persisted]
-        public int BeginMinute;
-
-        public override string Description => string.Format("Monthly on day {0} at {1}", BeginDay, Time(BeginHour, BeginMinute));
+        public override string Description => string.Format("Daily at {0:00}:{1:00}", BeginHour, BeginMinute);
     }
 }

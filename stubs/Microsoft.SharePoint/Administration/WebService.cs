@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace Microsoft.SharePoint.Administration
 {
-    public enum SPUrlZone { Default, Intranet, Internet, Custom, Extranet }
+    public enum SPUrlZone { Default }
 
     /// <summary>A web service of the farm: Name "" is the content service, "WSS_Administration" Central Administration's.</summary>
     public class SPWebService : SPService
@@ -112,8 +112,6 @@ namespace Microsoft.SharePoint.Administration
             this.app = app;
         }
 
-        public int Count => Records().Count;
-
         public SPSite this[int index] => new SPSite(Records()[index]);
 
         private List<SPSiteData> Records() => app.store?.Children<SPSiteData>(app) ?? new List<SPSiteData>();
@@ -140,14 +138,10 @@ namespace Microsoft.SharePoint.Administration
         public DirectoryInfo Path => string.IsNullOrEmpty(m_Path) ? null : new DirectoryInfo(FarmStore.Resolve(m_Path));
     }
 
-    /// <summary>
-    /// One web.config change. EnsureChildNode: Path = XPath of the parent, Name = XPath of the child
-    /// below it, Value = the child's XML. EnsureAttribute: Path = the element, Name = attribute,
-    /// Value = its value. EnsureSection: Path = the parent, Name = the element name.
-    /// </summary>
+    /// <summary>One web.config change: Path = XPath of the parent, Name = XPath of the child below it, Value = the child's XML.</summary>
     public class SPWebConfigModification
     {
-        public enum SPWebConfigModificationType { EnsureChildNode, EnsureAttribute, EnsureSection }
+        public enum SPWebConfigModificationType { EnsureChildNode }
 
         [Persisted]
         private string m_Name;
@@ -162,7 +156,7 @@ namespace Microsoft.SharePoint.Administration
         [Persisted]
         private string m_Value;
 
-        public SPWebConfigModification()
+        private SPWebConfigModification()
         {
         }
 
@@ -172,9 +166,9 @@ namespace Microsoft.SharePoint.Administration
             m_Path = xpath;
         }
 
-        public string Name { get => m_Name; set => m_Name = value; }
+        public string Name => m_Name;
 
-        public string Path { get => m_Path; set => m_Path = value; }
+        public string Path => m_Path;
 
         public string Owner { get => m_Owner; set => m_Owner = value; }
 
@@ -189,41 +183,18 @@ namespace Microsoft.SharePoint.Administration
         internal void Apply(XmlDocument doc)
         {
             var parent = doc.SelectSingleNode(m_Path) ?? CreatePath(doc, m_Path);
-            switch (m_Type)
+            if (parent.SelectSingleNode(m_Name) == null)
             {
-                case SPWebConfigModificationType.EnsureChildNode:
-                    if (parent.SelectSingleNode(m_Name) == null)
-                    {
-                        var fragment = doc.CreateDocumentFragment();
-                        fragment.InnerXml = m_Value;
-                        parent.AppendChild(fragment);
-                    }
-                    break;
-                case SPWebConfigModificationType.EnsureAttribute:
-                    ((XmlElement)parent).SetAttribute(m_Name, m_Value);
-                    break;
-                default:
-                    if (parent.SelectSingleNode(m_Name) == null)
-                    {
-                        parent.AppendChild(doc.CreateElement(m_Name));
-                    }
-                    break;
+                var fragment = doc.CreateDocumentFragment();
+                fragment.InnerXml = m_Value;
+                parent.AppendChild(fragment);
             }
         }
 
-        /// <summary>Sections are never removed, as in SharePoint.</summary>
         internal void Remove(XmlDocument doc)
         {
-            var parent = doc.SelectSingleNode(m_Path);
-            if (parent != null && m_Type == SPWebConfigModificationType.EnsureChildNode)
-            {
-                var node = parent.SelectSingleNode(m_Name);
-                node?.ParentNode.RemoveChild(node);
-            }
-            else if (parent is XmlElement e && m_Type == SPWebConfigModificationType.EnsureAttribute)
-            {
-                e.RemoveAttribute(m_Name);
-            }
+            var node = doc.SelectSingleNode(m_Path)?.SelectSingleNode(m_Name);
+            node?.ParentNode.RemoveChild(node);
         }
 
         /// <summary>Creates the missing elements of a plain path such as /configuration/a/b.</summary>

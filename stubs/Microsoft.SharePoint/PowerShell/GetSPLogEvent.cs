@@ -28,7 +28,7 @@ namespace Microsoft.SharePoint.PowerShell
             int minRank = 0;
             if (MinimumLevel != null && (minRank = Rank(MinimumLevel)) < 0)
                 throw new ArgumentException($"'{MinimumLevel}' is not a valid level. Valid levels: {string.Join(", ", Levels)}.", nameof(MinimumLevel));
-            string folder = Environment.ExpandEnvironmentVariables(SPDiagnosticsService.Local.LogLocation);
+            string folder = SPDiagnosticsService.Local.LogLocation;
             string[] files = Directory.GetFiles(folder, "*.log");
             Array.Sort(files, StringComparer.OrdinalIgnoreCase);
             foreach (string file in files)
@@ -43,7 +43,7 @@ namespace Microsoft.SharePoint.PowerShell
                         header = false;
                         continue;
                     }
-                    if (!DateTime.TryParseExact(f[0].Trim(), new[] { "MM/dd/yyyy HH:mm:ss.ff", "MM/dd/yyyy HH:mm:ss" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime time)
+                    if (!DateTime.TryParseExact(f[0].Trim(), "MM/dd/yyyy HH:mm:ss.ff", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime time)
                         || time < StartTime || time > EndTime)
                         continue;
                     string level = f[6].Trim();

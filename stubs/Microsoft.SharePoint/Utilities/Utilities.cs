@@ -18,10 +18,7 @@ namespace Microsoft.SharePoint.Utilities
     {
         public SPMonitoredScope(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
 
         public void Dispose()
         {

@@ -13,8 +13,6 @@ namespace MAPILab.SharePoint.Statistics.Administration
     /// <summary>The add-on's settings: one object under the farm, kept in farm.xml.</summary>
     public class MLConfig : SPPersistedObject
     {
-        internal const string ObjectName = "MLConfig";
-
         [Persisted]
         private Guid m_StatDatabaseId;
         [Persisted]
@@ -42,7 +40,7 @@ namespace MAPILab.SharePoint.Statistics.Administration
         {
         }
 
-        internal MLConfig(SPFarm farm) : base(ObjectName, farm)
+        internal MLConfig(SPFarm farm) : base("MLConfig", farm)
         {
         }
 
@@ -126,19 +124,13 @@ namespace MAPILab.SharePoint.Statistics.Administration
     public enum MLAdditionalFieldType2
     {
         None,
-        UserProfile,
-        ActiveDirectory,
-        HttpHeader,
-        Cookie
+        UserProfile
     }
 
     public enum MLAdditionalFieldDataType2
     {
         None,
-        Text,
-        Number,
-        DateTime,
-        Boolean
+        Text
     }
 
     /// <summary>An extra value collected with each hit, stored in a column of its own.</summary>
@@ -172,24 +164,6 @@ namespace MAPILab.SharePoint.Statistics.Administration
         public MLAdditionalFieldType2 Type => m_Type;
 
         public MLAdditionalFieldDataType2 DataType => m_DataType;
-
-        internal string SqlType
-        {
-            get
-            {
-                switch (m_DataType)
-                {
-                    case MLAdditionalFieldDataType2.Number:
-                        return "float";
-                    case MLAdditionalFieldDataType2.DateTime:
-                        return "datetime";
-                    case MLAdditionalFieldDataType2.Boolean:
-                        return "bit";
-                    default:
-                        return "nvarchar(255)";
-                }
-            }
-        }
     }
 
     public class MLAdditionalFieldsCollection2 : IEnumerable<MLAdditionalField2>
@@ -208,19 +182,16 @@ namespace MAPILab.SharePoint.Statistics.Administration
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    /// <summary>Keeps the statistics tables in step with the configured additional fields.</summary>
+    /// <summary>Keeps the statistics table Hits in step with the configured additional fields.</summary>
     public class MLAdditionalFieldsService
     {
-        /// <summary>The statistics tables that carry a column for each additional field.</summary>
-        private static readonly string[] tables = { "Hits" };
-
         private MLAdditionalFieldsService()
         {
         }
 
         public static MLAdditionalFieldsService Service { get; } = new MLAdditionalFieldsService();
 
-        /// <summary>Adds the column of each additional field to the statistics tables that lack it.</summary>
+        /// <summary>Adds the column (nvarchar(255)) of each additional field that Hits lacks.</summary>
         private void UpdateTables()
         {
             MLConfig config = MLConfig.Local;
@@ -232,24 +203,21 @@ namespace MAPILab.SharePoint.Statistics.Administration
             using (var connection = new SqlConnection(database.DatabaseConnectionString))
             {
                 connection.Open();
-                foreach (string table in tables)
+                var columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                using (var command = new SqlCommand("SELECT TOP 0 * FROM [dbo].[Hits]", connection))
+                using (var reader = command.ExecuteReader())
                 {
-                    var columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                    using (var command = new SqlCommand(string.Format("SELECT TOP 0 * FROM [dbo].[{0}]", table), connection))
-                    using (var reader = command.ExecuteReader())
+                    for (int i = 0; i < reader.FieldCount; i++)
                     {
-                        for (int i = 0; i < reader.FieldCount; i++)
-                        {
-                            columns.Add(reader.GetName(i));
-                        }
+                        columns.Add(reader.GetName(i));
                     }
-                    foreach (MLAdditionalField2 field in config.AdditionalFields.Where(f => !columns.Contains(f.Name)))
+                }
+                foreach (MLAdditionalField2 field in config.AdditionalFields.Where(f => !columns.Contains(f.Name)))
+                {
+                    string sql = string.Format("ALTER TABLE [dbo].[Hits] ADD [{0}] nvarchar(255) NULL", field.Name.Replace("]", "]]"));
+                    using (var command = new SqlCommand(sql, connection))
                     {
-                        string sql = string.Format("ALTER TABLE [dbo].[{0}] ADD [{1}] {2} NULL", table, field.Name.Replace("]", "]]"), field.SqlType);
-                        using (var command = new SqlCommand(sql, connection))
-                        {
-                            command.ExecuteNonQuery();
-                        }
+                        command.ExecuteNonQuery();
                     }
                 }
             }

@@ -76,11 +76,7 @@ namespace MAPILab.SharePoint.Statistics.Administration
             None,
             Url,
             UserLogin,
-            IPAddress,
-            UserAgent,
-            Referrer,
-            FileExtension,
-            SiteUrl
+            IPAddress
         }
 
         [Persisted]
@@ -119,12 +115,8 @@ namespace MAPILab.SharePoint.Statistics.Administration
         /// <summary>How a rule compares the hit value with its expression.</summary>
         public enum MLRelop
         {
-            EQUALS,
-            NOTEQUALS,
             CONTAINS,
-            NOTCONTAINS,
             STARTSWITH,
-            ENDSWITH,
             LESS,
             GREATER,
             LESSEQ,
