@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Linq;
 using Xunit;
+using static DradeNo.Tests.Farm;
 
 namespace DradeNo.Tests
 {
@@ -19,7 +19,7 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 var lines = Lines(farm.Run("get-policies"));
-                var xml = Xml(farm);
+                var xml = farm.Xml();
                 var policies = Policies(xml);
                 foreach (var policy in policies.Elements().Where(p => !p.HasElements))
                 {
@@ -39,11 +39,11 @@ namespace DradeNo.Tests
         {
             using (var farm = new Farm())
             {
-                var before = Policies(Xml(farm));
+                var before = Policies(farm.Xml());
                 bool collect = (bool?)before.Element("collectAccessDenied") ?? false;
                 farm.Run("set-policy", "-name", "collectaccessdenied", "-value", (!collect).ToString());
                 farm.Run("set-policy", "-name", "cacheexpiration", "-value", "77");
-                var after = Policies(Xml(farm));
+                var after = Policies(farm.Xml());
                 Assert.Equal(!collect, (bool)after.Element("collectAccessDenied"));
                 Assert.Equal(77, (int)after.Element("cacheExpiration"));
                 Assert.NotEqual(77, (int)after.Element("securityCacheExpiration"));
@@ -55,10 +55,10 @@ namespace DradeNo.Tests
         {
             using (var farm = new Farm())
             {
-                string current = (string)Policies(Xml(farm)).Element("mailPriority");
+                string current = (string)Policies(farm.Xml()).Element("mailPriority");
                 string other = new[] { "high", "low", "normal" }.First(p => p != current);
                 farm.Run("set-policy", "-name", "mailpriority", "-value", other);
-                Assert.Equal(other, (string)Policies(Xml(farm)).Element("mailPriority"));
+                Assert.Equal(other, (string)Policies(farm.Xml()).Element("mailPriority"));
             }
         }
 
@@ -67,11 +67,11 @@ namespace DradeNo.Tests
         {
             using (var farm = new Farm())
             {
-                var reports = Items(Policies(Xml(farm)), "disabledReports");
+                var reports = Items(Policies(farm.Xml()), "disabledReports");
                 Assert.NotEmpty(reports);
                 farm.Run("set-policy", "-name", "disablereport", "-value", "TopVisitors");
                 farm.Run("set-policy", "-name", "enablereport", "-value", reports[0]);
-                Assert.Equal(reports.Skip(1).Concat(new[] { "TopVisitors" }), Items(Policies(Xml(farm)), "disabledReports"));
+                Assert.Equal(reports.Skip(1).Concat(new[] { "TopVisitors" }), Items(Policies(farm.Xml()), "disabledReports"));
             }
         }
 
@@ -80,14 +80,14 @@ namespace DradeNo.Tests
         {
             using (var farm = new Farm())
             {
-                var xml = Xml(farm);
+                var xml = farm.Xml();
                 string feature = (string)Objects(xml, "SPFeatureDefinition").Single(d => (string)d.Attribute("Name") == "MLStatSite").Attribute("Id");
                 var site = Objects(xml, "SPSiteData").First(s => s.Elements("m_Features").Elements().Any(f => f.Value == feature));
                 string disabled = Items(Policies(xml), "disabledSiteCollections").Single();
                 string disabledUrl = (string)Objects(xml, "SPSiteData").Single(s => (string)s.Attribute("Id") == disabled).Attribute("Name");
                 farm.Run("set-policy", "-name", "disablesitecollection", "-value", (string)site.Attribute("Name"));
                 farm.Run("set-policy", "-name", "enablesitecollection", "-value", disabledUrl);
-                xml = Xml(farm);
+                xml = farm.Xml();
                 Assert.Equal(new[] { (string)site.Attribute("Id") }, Items(Policies(xml), "disabledSiteCollections"));
                 site = Objects(xml, "SPSiteData").Single(s => s.Attribute("Id").Value == site.Attribute("Id").Value);
                 Assert.DoesNotContain(feature, site.Elements("m_Features").Elements().Select(f => f.Value));
@@ -99,14 +99,14 @@ namespace DradeNo.Tests
         {
             using (var farm = new Farm())
             {
-                var xml = Xml(farm);
+                var xml = farm.Xml();
                 var app = Objects(xml, "SPWebApplication").First();
                 var sites = Objects(xml, "SPSiteData").Where(s => (string)s.Attribute("Parent") == (string)app.Attribute("Id")).ToList();
                 string url = (string)sites.First().Attribute("Name");
                 farm.Run("set-policy", "-name", "disablewebapp", "-value", url);
-                Assert.Equal(sites.Select(s => (string)s.Attribute("Id")).OrderBy(i => i), Items(Policies(Xml(farm)), "disabledSiteCollections").OrderBy(i => i));
+                Assert.Equal(sites.Select(s => (string)s.Attribute("Id")).OrderBy(i => i), Items(Policies(farm.Xml()), "disabledSiteCollections").OrderBy(i => i));
                 farm.Run("set-policy", "-name", "enablewebapp", "-value", url);
-                Assert.Empty(Items(Policies(Xml(farm)), "disabledSiteCollections"));
+                Assert.Empty(Items(Policies(farm.Xml()), "disabledSiteCollections"));
             }
         }
 
@@ -116,7 +116,7 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 var lines = Lines(farm.Run("get-data-keep-days"));
-                var days = Objects(Xml(farm), "MLClearStatisticsJob").Single().Elements().Where(e => e.Name.LocalName.EndsWith("Days")).ToList();
+                var days = Objects(farm.Xml(), "MLClearStatisticsJob").Single().Elements().Where(e => e.Name.LocalName.EndsWith("Days")).ToList();
                 Assert.NotEmpty(days);
                 foreach (var field in days)
                 {
@@ -131,10 +131,10 @@ namespace DradeNo.Tests
         {
             using (var farm = new Farm())
             {
-                var job = Objects(Xml(farm), "MLClearStatisticsJob").Single();
+                var job = Objects(farm.Xml(), "MLClearStatisticsJob").Single();
                 int days = ((int?)job.Element("visitsMainDays") ?? 0) + 11;
                 farm.Run("set-data-keep-days", "-group", "VisitsMain", "-days", days.ToString());
-                var after = Objects(Xml(farm), "MLClearStatisticsJob").Single();
+                var after = Objects(farm.Xml(), "MLClearStatisticsJob").Single();
                 Assert.Equal(days, (int)after.Element("visitsMainDays"));
                 Assert.Equal((string)job.Element("searchesMainDays"), (string)after.Element("searchesMainDays"));
             }
@@ -146,9 +146,9 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 Assert.Contains("Default theme is using now.", farm.Run("use-default-theme", "-default", "true"));
-                Assert.True((bool)Objects(Xml(farm), "MLConfig").Single().Element("m_UseDefaultTheme"));
+                Assert.True((bool)Objects(farm.Xml(), "MLConfig").Single().Element("m_UseDefaultTheme"));
                 Assert.Contains("Current theme is using now.", farm.Run("use-default-theme", "-default", "false"));
-                Assert.False((bool)Objects(Xml(farm), "MLConfig").Single().Element("m_UseDefaultTheme"));
+                Assert.False((bool)Objects(farm.Xml(), "MLConfig").Single().Element("m_UseDefaultTheme"));
             }
         }
 
@@ -158,11 +158,11 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 Assert.Contains("Timer job \"MLSTCopyAppBinContent\" created...", farm.Run("copy-appbincontent"));
-                Assert.Single(Objects(Xml(farm), "MLCopyAppBinContentJobDefinition"), j => (string)j.Attribute("Name") == "MLSTCopyAppBinContent");
+                Assert.Single(Objects(farm.Xml(), "MLCopyAppBinContentJobDefinition"), j => (string)j.Attribute("Name") == "MLSTCopyAppBinContent");
                 Assert.Contains("Timer job \"MLSTCopyAppBinContent\" executed...", farm.Run("copy-appbincontent"));
                 var resources = Directory.GetFiles(farm.PathOf("15", "MAPILab", "Resources"));
                 Assert.NotEmpty(resources);
-                foreach (var app in Objects(Xml(farm), "SPWebApplication"))
+                foreach (var app in Objects(farm.Xml(), "SPWebApplication"))
                 {
                     string target = farm.PathOf(app.Descendants("m_Path").Single().Value, "App_GlobalResources");
                     foreach (string resource in resources)
@@ -208,7 +208,7 @@ namespace DradeNo.Tests
                 Assert.Single(lines, l => l.StartsWith("ERROR: Server error."));
                 Assert.Single(lines, l => l.EndsWith(" was started successfully."));
                 Assert.Equal("Done.", lines.Last());
-                string name = (string)Objects(Xml(farm), "SPTimerService").Single().Attribute("Name");
+                string name = (string)Objects(farm.Xml(), "SPTimerService").Single().Attribute("Name");
                 var service = XDocument.Load(farm.PathOf("services.xml")).Descendants("service").Single(s => (string)s.Attribute("name") == name);
                 Assert.Equal("Running", (string)service.Attribute("status"));
             }
@@ -221,7 +221,7 @@ namespace DradeNo.Tests
             {
                 string webConfig = File.ReadAllText(farm.PathOf("wwwroot", "portal", "web.config"));
                 Assert.Equal("Done.", Lines(farm.Run("complete-upgrade")).Last());
-                var xml = Xml(farm);
+                var xml = farm.Xml();
                 var defined = Objects(xml, "SPFeatureDefinition").Select(d => (string)d.Attribute("Name")).ToList();
                 foreach (string feature in Directory.GetDirectories(farm.PathOf("15", "TEMPLATE", "FEATURES")))
                 {
@@ -290,16 +290,6 @@ namespace DradeNo.Tests
             return output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToList();
         }
 
-        static XDocument Xml(Farm farm)
-        {
-            return XDocument.Load(farm.PathOf("farm.xml"));
-        }
-
-        static IEnumerable<XElement> Objects(XDocument xml, string type)
-        {
-            return xml.Root.Elements("Object").Where(o => ((string)o.Attribute("Type")).Split(',')[0].EndsWith("." + type));
-        }
-
         static XElement Object(string type, string id, string name, string parent, params object[] fields)
         {
             return new XElement("Object", new XAttribute("Type", type + ", Microsoft.SharePoint"), new XAttribute("Id", id),
@@ -318,25 +308,12 @@ namespace DradeNo.Tests
 
         static List<string> Reports(Farm farm)
         {
-            return Objects(Xml(farm), "MLConfig").Single().Elements("m_CustomReports").Elements().Select(e => e.Value).ToList();
+            return Objects(farm.Xml(), "MLConfig").Single().Elements("m_CustomReports").Elements().Select(e => e.Value).ToList();
         }
 
         static Dictionary<long, string> Logins(Farm farm)
         {
-            var logins = new Dictionary<long, string>();
-            using (var connection = new SqlConnection(farm.ConnectionString("MLStatistics")))
-            using (var command = new SqlCommand("SELECT [Id], [Login] FROM [dbo].[SPUsers]", connection))
-            {
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        logins.Add(Convert.ToInt64(reader[0]), reader.GetString(1));
-                    }
-                }
-            }
-            return logins;
+            return farm.Sql("MLStatistics", "SELECT [Id], [Login] FROM [dbo].[SPUsers]").ToDictionary(r => long.Parse(r["Id"]), r => r["Login"]);
         }
 
         /// <summary>The encryption's token: the first 8 hex digits of the MD5.</summary>

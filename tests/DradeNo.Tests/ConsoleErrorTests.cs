@@ -77,7 +77,7 @@ namespace DradeNo.Tests
 
         static XElement Object(Farm farm, string type)
         {
-            return XDocument.Load(farm.PathOf("farm.xml")).Root.Elements("Object").Single(o => ((string)o.Attribute("Type")).Split(',')[0].EndsWith("." + type));
+            return Farm.Objects(farm.Xml(), type).Single();
         }
 
         static XElement Config(Farm farm)

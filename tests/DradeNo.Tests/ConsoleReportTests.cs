@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xunit;
+using static DradeNo.Tests.Farm;
 
 namespace DradeNo.Tests
 {
@@ -45,13 +45,13 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 string report = Report(farm, "general");
-                var xml = Xml(farm);
+                var xml = farm.Xml();
                 Assert.Contains("General information:", report);
                 Assert.Equal(Name(xml, "MLStatDatabase"), Cell(report, "Stat DB name"));
                 Assert.Equal(Name(xml, "MLQueueDatabase"), Cell(report, "Queue DB name"));
                 Assert.Equal("localhost," + farm.Port, Cell(report, "Stat DB server"));
-                Assert.Equal(Count(farm, Name(xml, "MLStatDatabase"), "Hits"), Cell(report, "Stat hit record count"));
-                Assert.Equal(Count(farm, Name(xml, "MLQueueDatabase"), "MLSTQueue"), Cell(report, "Queue record count"));
+                Assert.Equal(farm.Count(Name(xml, "MLStatDatabase"), "Hits").ToString(), Cell(report, "Stat hit record count"));
+                Assert.Equal(farm.Count(Name(xml, "MLQueueDatabase"), "MLSTQueue").ToString(), Cell(report, "Queue record count"));
                 var servers = Objects(xml, "SPServer").Select(s => (string)s.Attribute("Name")).ToList();
                 Assert.Equal(servers.Count.ToString(), Cell(report, "Servers"));
                 Assert.Equal(servers.OrderBy(s => s), Cell(report, "Server").Split(';').OrderBy(s => s));
@@ -65,7 +65,7 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 string report = Report(farm, "jobs");
-                var xml = Xml(farm);
+                var xml = farm.Xml();
                 var jobs = XDocument.Load(Path.Combine(Farm.Root, "src", "DradeNo", "Additional.xml")).Descendants("MLJob");
                 Assert.NotEmpty(jobs);
                 foreach (var job in jobs)
@@ -94,15 +94,15 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 string report = Report(farm, "missings");
-                var defined = new HashSet<Guid>(Objects(Xml(farm), "SPFeatureDefinition").Select(d => (Guid)d.Attribute("Id")));
-                var activated = Column(farm, "WSS_Content", "SELECT [FeatureId] FROM [dbo].[Features]").Select(f => (Guid)f).Distinct().ToList();
+                var defined = new HashSet<Guid>(Objects(farm.Xml(), "SPFeatureDefinition").Select(d => (Guid)d.Attribute("Id")));
+                var activated = farm.Sql("WSS_Content", "SELECT [FeatureId] FROM [dbo].[Features]").Select(r => Guid.Parse(r["FeatureId"])).Distinct().ToList();
                 Assert.Contains("Missing features and web parts:", report);
                 Assert.Contains(activated, f => !defined.Contains(f));
                 foreach (Guid feature in activated)
                 {
                     Assert.Equal(!defined.Contains(feature), report.Contains(feature.ToString()));
                 }
-                var webParts = Column(farm, "WSS_Content", "SELECT [tp_Class] + ', ' + [tp_Assembly] + '|' + CAST([tp_WebPartTypeId] AS nvarchar(36)) FROM [dbo].[AllWebParts]").Cast<string>().ToList();
+                var webParts = farm.Sql("WSS_Content", "SELECT [tp_Class] + ', ' + [tp_Assembly] + '|' + CAST([tp_WebPartTypeId] AS nvarchar(36)) AS [w] FROM [dbo].[AllWebParts]").Select(r => r["w"]).ToList();
                 Assert.Contains(webParts, w => Type.GetType(w.Split('|')[0], false) == null);
                 foreach (var webPart in webParts.Select(w => w.Split('|')))
                 {
@@ -117,7 +117,7 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 string report = Report(farm, "policies");
-                var policies = Xml(farm).Descendants("m_Policies").Single();
+                var policies = farm.Xml().Descendants("m_Policies").Single();
                 foreach (var policy in policies.Elements().Where(p => !p.HasElements))
                 {
                     Assert.Equal(policy.Value, Cell(report, policy.Name.LocalName), StringComparer.OrdinalIgnoreCase);
@@ -129,7 +129,7 @@ namespace DradeNo.Tests
                     Assert.Equal((string)type.Element("m_Value"), line.Split('|')[1].Trim(), StringComparer.OrdinalIgnoreCase);
                 }
                 string filters = report.Substring(report.IndexOf("Global data collection filters:"));
-                foreach (var rule in Xml(farm).Descendants("m_EffectiveDataFilterRules").Descendants("Item"))
+                foreach (var rule in farm.Xml().Descendants("m_EffectiveDataFilterRules").Descendants("Item"))
                 {
                     var cells = Cells(filters, (string)rule.Element("m_FieldId"));
                     Assert.Contains((string)rule.Element("m_Relop"), cells);
@@ -144,7 +144,7 @@ namespace DradeNo.Tests
             using (var farm = new Farm())
             {
                 string report = Report(farm, "features");
-                var xml = Xml(farm);
+                var xml = farm.Xml();
                 var sites = Objects(xml, "SPSiteData").ToList();
                 Assert.NotEmpty(sites);
                 foreach (var site in sites)
@@ -214,7 +214,7 @@ namespace DradeNo.Tests
                 {
                     Assert.Equal(File.Exists(Path.Combine(gac, row[1].Replace('\\', '/'))) ? "Passed" : "Failed", row[4]);
                 }
-                var defined = Objects(Xml(farm), "SPFeatureDefinition").Select(d => (string)d.Attribute("Name")).ToList();
+                var defined = Objects(farm.Xml(), "SPFeatureDefinition").Select(d => (string)d.Attribute("Name")).ToList();
                 var features = lines.Where(c => c[0] == "Fenmebex Analytics features" && c[1] != "").ToList();
                 Assert.Contains(features, c => !defined.Contains(c[1]));
                 foreach (var row in features)
@@ -234,7 +234,7 @@ namespace DradeNo.Tests
                 string file = Directory.GetFiles(farm.PathOf("content", "portal.example", "Shared Documents"), "*.log").Single();
                 string report = File.ReadAllText(file);
                 Assert.Contains("Policies:", report);
-                Assert.Equal((string)Xml(farm).Descendants("cacheLimit").Single(), Cell(report, "cacheLimit"));
+                Assert.Equal((string)farm.Xml().Descendants("cacheLimit").Single(), Cell(report, "cacheLimit"));
             }
         }
 
@@ -257,42 +257,12 @@ namespace DradeNo.Tests
 
         static string Cell(string report, string first) => Cells(report, first)[1];
 
-        static XDocument Xml(Farm farm) => XDocument.Load(farm.PathOf("farm.xml"));
-
-        static IEnumerable<XElement> Objects(XDocument xml, string type)
-        {
-            return xml.Root.Elements("Object").Where(o => ((string)o.Attribute("Type")).Split(',')[0].EndsWith("." + type));
-        }
-
         static string Name(XDocument xml, string type) => (string)Objects(xml, type).Single().Attribute("Name");
 
         static XElement Modification(string name, string path, string owner)
         {
             return new XElement("Item", new XElement("m_Name", name), new XElement("m_Path", path), new XElement("m_Owner", owner),
                 new XElement("m_Sequence", 0), new XElement("m_Type", "EnsureChildNode"), new XElement("m_Value", "<" + name.Split('[')[0] + " />"));
-        }
-
-        static List<object> Column(Farm farm, string database, string sql)
-        {
-            var values = new List<object>();
-            using (var connection = new SqlConnection(farm.ConnectionString(database)))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        values.Add(reader[0]);
-                    }
-                }
-            }
-            return values;
-        }
-
-        static string Count(Farm farm, string database, string table)
-        {
-            return Column(farm, database, "SELECT COUNT(*) FROM [dbo].[" + table + "]").Single().ToString();
         }
     }
 }

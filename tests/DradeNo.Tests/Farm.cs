@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -6,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace DradeNo.Tests
 {
@@ -57,6 +60,32 @@ namespace DradeNo.Tests
         {
             return Path.Combine(new[] { Home }.Concat(parts).ToArray());
         }
+
+        public XDocument Xml() => XDocument.Load(PathOf("farm.xml"));
+
+        /// <summary>The objects of farm.xml whose type has the class name.</summary>
+        public static IEnumerable<XElement> Objects(XDocument xml, string type) => xml.Root.Elements().Where(o => ((string)o.Attribute("Type")).Split(',')[0].EndsWith("." + type));
+
+        /// <summary>The rows a query of the database returns, each value as text (NULL as empty).</summary>
+        public List<Dictionary<string, string>> Sql(string database, string sql)
+        {
+            using (var connection = new SqlConnection(ConnectionString(database)))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    var rows = new List<Dictionary<string, string>>();
+                    while (reader.Read())
+                    {
+                        rows.Add(Enumerable.Range(0, reader.FieldCount).ToDictionary(reader.GetName, i => reader.IsDBNull(i) ? string.Empty : Convert.ToString(reader[i])));
+                    }
+                    return rows;
+                }
+            }
+        }
+
+        public long Count(string database, string table) => long.Parse(Sql(database, "SELECT COUNT(*) AS [n] FROM [dbo].[" + table + "]")[0]["n"]);
 
         public void Edit(string file, Func<string, string> change)
         {

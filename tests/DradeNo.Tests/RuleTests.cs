@@ -15,6 +15,7 @@ using System.Xml.Linq;
 using HarePoint.Analytics.Utility.Commands;
 using Microsoft.SharePoint.Administration;
 using Xunit;
+using static DradeNo.Tests.Farm;
 using Snap = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>>;
 
 namespace DradeNo.Tests
@@ -178,7 +179,7 @@ namespace DradeNo.Tests
             using (var farm = Open())
             {
                 string clear = Title("MLClearStatisticsJob"), queue = Title("MLQueueProcessingJob");
-                var server = Objects(farm, "SPServer").First(s => (string)s.Element("m_Role") != "Invalid");
+                var server = Objects(farm.Xml(), "SPServer").First(s => (string)s.Element("m_Role") != "Invalid");
                 var job = MLJobsInfo.GetJobDefByTitle(clear);
                 Assert.Equal("true", (string)JobElement(farm, clear).Element("m_Server").Attribute("Null"));
 
@@ -304,11 +305,8 @@ namespace DradeNo.Tests
 
         static string Title(string jobClass) => MLAdditionalXmlHelper.GetAllMLJobs().Single(j => j.Key.EndsWith("." + jobClass)).Value;
 
-        static IEnumerable<XElement> Objects(Farm farm, string type) =>
-            XDocument.Load(farm.PathOf("farm.xml")).Root.Elements("Object").Where(o => ((string)o.Attribute("Type")).Split(',')[0].EndsWith("." + type));
-
         static XElement JobElement(Farm farm, string title) =>
-            Objects(farm, MLAdditionalXmlHelper.GetAllMLJobs().Single(j => j.Value == title).Key.Split('.').Last()).Single();
+            Objects(farm.Xml(), MLAdditionalXmlHelper.GetAllMLJobs().Single(j => j.Value == title).Key.Split('.').Last()).Single();
 
         // What a job keeps when it is rebuilt: its persisted values, not its run history.
         static string Settings(XElement job) =>

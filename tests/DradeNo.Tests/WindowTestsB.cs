@@ -1,16 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using MAPILab.SharePoint.Statistics.Administration;
 using MAPILab.SharePoint.Statistics.Reports.Helpers;
 using Xunit;
+using static DradeNo.Tests.Farm;
+using static DradeNo.Tests.MainWindow;
 
 namespace DradeNo.Tests
 {
@@ -21,14 +20,13 @@ namespace DradeNo.Tests
     public class WindowTestsB
     {
         const int WebConfigTab = 4, MissingsTab = 5, DeploymentTab = 6, InstallTab = 7, ReportTab = 8, CustomReportsTab = 9;
-        const string WebMods = "is_WebModsLoading", Missings = "is_MissingsLoading", Sites = "is_DeploymentLoading", Reports = "is_CustomReportsLoading";
         const string Features = "missingFeauteresChkLstBx", WebParts = "missingWebpartsChkLstBx", SiteList = "sitesAndFeatureChkBxLst";
 
         [Fact]
         public void WebConfigDeployWritesTheModificationsToTheFarmAndTheWebConfigs() => Run(WebConfigTab, (farm, w) =>
         {
             Assert.Empty(Modifications(farm));
-            w.Click("DeployWebConfMods", WebMods);
+            w.ClickAndWait("DeployWebConfMods");
             var mods = Modifications(farm);
             Assert.Contains(mods, m => m.Content);
             Assert.Contains(mods, m => !m.Content);
@@ -41,7 +39,7 @@ namespace DradeNo.Tests
         {
             var deployed = Modifications(farm);
             Assert.Equal(deployed.Count, GridMods(w).Count);
-            w.Click("retractWebConfMods", WebMods);
+            w.ClickAndWait("retractWebConfMods");
             Assert.Empty(Modifications(farm));
             Assert.Empty(GridMods(w));
             Assert.All(deployed, m => Assert.False(HasNode(m.WebConfig, m.XPath), m.WebConfig + ": " + m.XPath));
@@ -57,7 +55,7 @@ namespace DradeNo.Tests
             Assert.Equal(2, picked.Count);
             picked.ForEach(r => r.Selected = true);
             var gone = picked.Select(r => Cell(r, CommonStrings.WebModTblPath) + "/" + Cell(r, CommonStrings.WebModTblName)).ToList();
-            w.Click("retractSelected", WebMods);
+            w.ClickAndWait("retractSelected");
             var left = Modifications(farm);
             Assert.Equal(deployed.Count - 2, left.Count);
             Assert.Equal(left.Select(m => (m.Content, m.XPath)).OrderBy(m => m), GridMods(w).OrderBy(m => m));
@@ -76,7 +74,7 @@ namespace DradeNo.Tests
             string portalBefore = File.ReadAllText(portal), caBefore = File.ReadAllText(ca);
             Assert.Contains(MLInstallationVars.webConfigModifications2013, x => !HasNode(portal, x));
             var grid = ManualGrid(w, portal);
-            w.Click("manualWcApply", WebMods);
+            w.ClickAndWait("manualWcApply");
             Assert.All(MLInstallationVars.webConfigModifications2013, x => Assert.True(HasNode(portal, x), x));
             Assert.Equal(caBefore, File.ReadAllText(ca));
             var backup = Directory.GetFiles(Path.GetDirectoryName(portal)).Single(f => f != portal);
@@ -89,7 +87,7 @@ namespace DradeNo.Tests
         {
             string portal = farm.PathOf("wwwroot", "portal", "web.config"), ca = farm.PathOf("wwwroot", "ca", "web.config");
             var grid = ManualGrid(w, portal);
-            w.Click("ManualWcRemove", WebMods);
+            w.ClickAndWait("ManualWcRemove");
             Assert.All(MLInstallationVars.webConfigModifications2013, x => Assert.False(HasNode(portal, x), x));
             Assert.All(MLInstallationVars.webConfigModifications2013, x => Assert.True(HasNode(ca, x), x));
             AssertStatuses(grid, portal, ca);
@@ -98,7 +96,7 @@ namespace DradeNo.Tests
         [Fact]
         public void MissingsAnalyzeListsFeaturesAndWebPartsWithoutDefinition() => Run(MissingsTab, (farm, w) =>
         {
-            w.Click("analyze", Missings);
+            w.ClickAndWait("analyze");
             Assert.NotEmpty(MissingFeatures(farm));
             Assert.NotEmpty(MissingWebParts(farm));
             Assert.Equal(MissingFeatures(farm), Listed(w, Features));
@@ -113,11 +111,11 @@ namespace DradeNo.Tests
             var webParts = MissingWebParts(farm);
             var featuresBefore = Ids(farm, featureRows);
             var webPartsBefore = Ids(farm, webPartRows);
-            w.Click("analyze", Missings);
+            w.ClickAndWait("analyze");
             Check(w, Features, features[0]);
             Check(w, WebParts, webParts[0]);
-            w.Click("removeMissingFeauteres", Missings);
-            w.Click("removeMissingWebparts", Missings);
+            w.ClickAndWait("removeMissingFeauteres");
+            w.ClickAndWait("removeMissingWebparts");
             Assert.Equal(featuresBefore.Where(g => g != features[0]), Ids(farm, featureRows));
             Assert.Equal(webPartsBefore.Where(g => g != webParts[0]), Ids(farm, webPartRows));
             Assert.Equal(features.Skip(1), Listed(w, Features));
@@ -136,8 +134,8 @@ namespace DradeNo.Tests
         [Fact]
         public void DataCollectionFilterShowsOnlyTheMatchingSites() => Run(DeploymentTab, (farm, w) =>
         {
-            w.Answer<DeploymentFilter>(d => { Of<TextBox>(d, "filterTxt").Text = "SITES/"; Of<Button>(d, "okBtn").PerformClick(); });
-            w.Click("filterSitesBtn", null);
+            w.Answer<DeploymentFilter>(d => { Find<TextBox>(d, "filterTxt").Text = "SITES/"; Find<Button>(d, "okBtn").PerformClick(); });
+            w.ClickAndWait("filterSitesBtn");
             var all = SiteStates(farm);
             var matching = all.Where(s => s.Key.IndexOf("sites/", StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(s => s.Key).ToList();
             Assert.NotEmpty(matching);
@@ -149,7 +147,7 @@ namespace DradeNo.Tests
         public void DataCollectionApplySwitchesTheFeatureAndMarksALockedSite() => Run(DeploymentTab, (farm, w) =>
         {
             var before = SiteStates(farm);
-            var locked = Objects(Xml(farm), "SPSiteData").Single(s => (bool?)s.Element("m_Locked") == true);
+            var locked = Objects(farm.Xml(), "SPSiteData").Single(s => (bool?)s.Element("m_Locked") == true);
             string lockedUrl = (string)locked.Attribute("Name");
             string on = before.Keys.First(u => before[u]), off = before.Keys.First(u => !before[u] && u != lockedUrl);
             var list = w.Get<CheckedListBox>(SiteList);
@@ -157,10 +155,10 @@ namespace DradeNo.Tests
             {
                 list.SetItemChecked(list.Items.Cast<SiteFeatureStatus>().ToList().FindIndex(s => s.Url == url), url != on);
             }
-            w.Click("applyFeatures", Sites);
+            w.ClickAndWait("applyFeatures");
             var after = SiteStates(farm);
             Assert.Equal(before.Select(s => new KeyValuePair<string, bool>(s.Key, s.Key == on || s.Key == off ? !s.Value : s.Value)).OrderBy(s => s.Key), after.OrderBy(s => s.Key));
-            Assert.Equal(locked.ToString(), Objects(Xml(farm), "SPSiteData").Single(s => (string)s.Attribute("Name") == lockedUrl).ToString());
+            Assert.Equal(locked.ToString(), Objects(farm.Xml(), "SPSiteData").Single(s => (string)s.Attribute("Name") == lockedUrl).ToString());
             Assert.Equal(after.OrderBy(s => s.Key), Shown(w).OrderBy(s => s.Key));
             Assert.All(w.Get<CheckedListBox>(SiteList).Items.Cast<SiteFeatureStatus>(), s => Assert.Equal(s.Url == lockedUrl, s.ToString().Contains("(Unauthorized)")));
         });
@@ -168,7 +166,7 @@ namespace DradeNo.Tests
         [Fact]
         public void InstallationCheckPassesWhatTheFarmHasAndFailsTheRest() => Run(InstallTab, (farm, w) =>
         {
-            w.Click("installationCheck", "is_InstallationLoading");
+            w.ClickAndWait("installationCheck");
             var rows = w.Get<DataGridView>("installationGrid").Rows.Cast<DataGridViewRow>().Select(r => new
             {
                 Main = Cell(r, CommonStrings.InstallTblMain),
@@ -176,7 +174,7 @@ namespace DradeNo.Tests
                 App = Cell(r, CommonStrings.InstallTblWebApp),
                 Passed = Cell(r, CommonStrings.InstallTblStatus) == CommonStrings.InstallPass,
             }).ToList();
-            var apps = Xml(farm).Root.Elements("Object").Where(o => ((string)o.Attribute("Type")).Contains("WebApplication,"))
+            var apps = farm.Xml().Root.Elements("Object").Where(o => ((string)o.Attribute("Type")).Contains("WebApplication,"))
                 .ToDictionary(a => (string)a.Attribute("Name"), a => farm.PathOf(a.Descendants("m_Path").Single().Value));
             var gac = Directory.GetFiles(farm.PathOf("Windows"), "*", SearchOption.AllDirectories).Select(f => f.Replace('/', '\\')).ToList();
             var checks = new Dictionary<string, Func<string, string, bool>>
@@ -214,14 +212,14 @@ namespace DradeNo.Tests
             w.Get<CheckBox>("missingChkBx").Checked = true;
             string file = farm.PathOf("report.txt");
             w.AnswerFile(file);
-            Assert.Contains(file, w.Click("generateReport", "is_ReportLoading", 1).Single());
+            Assert.Contains(file, w.ClickAndWait("generateReport", 1).Single());
             var lines = File.ReadAllLines(file);
             foreach (var site in SiteStates(farm))
             {
                 Assert.Single(lines, l => l.Split('|').Select(c => c.Trim()).SequenceEqual(new[] { site.Key, site.Value ? CommonStrings.Enabled : CommonStrings.Disabled, "" }));
             }
             Assert.All(MissingFeatures(farm).Concat(MissingWebParts(farm)), id => Assert.Contains(lines, l => l.Contains(id.ToString())));
-            Assert.All(Xml(farm).Descendants("m_Title").Select(t => t.Value), title => Assert.DoesNotContain(lines, l => l.Contains(title)));
+            Assert.All(farm.Xml().Descendants("m_Title").Select(t => t.Value), title => Assert.DoesNotContain(lines, l => l.Contains(title)));
         });
 
         [Fact]
@@ -229,8 +227,8 @@ namespace DradeNo.Tests
         {
             var before = Definitions(farm);
             string xml = "<ReportDefinition Code=\"CR_NEW\" Category=\"Users\"><Title>New report</Title><Description>d</Description><Query>SELECT 1</Query></ReportDefinition>";
-            w.Answer<CustomReportEdit>(d => { Of<TextBox>(d, "xmlTxt").Text = xml; Of<Button>(d, "okBtn").PerformClick(); });
-            w.Click("NewCustomReportBtn", Reports);
+            w.Answer<CustomReportEdit>(d => { Find<TextBox>(d, "xmlTxt").Text = xml; Find<Button>(d, "okBtn").PerformClick(); });
+            w.ClickAndWait("NewCustomReportBtn");
             var after = Definitions(farm);
             Assert.Equal(before, after.Take(before.Count));
             Assert.Equal(before.Count + 1, after.Count);
@@ -246,13 +244,13 @@ namespace DradeNo.Tests
             string shownCode = null;
             w.Answer<CRSimpleEditForm>(d =>
             {
-                shownCode = Of<TextBox>(d, "codeTxt").Text;
-                Of<TextBox>(d, "codeTxt").Text = "CR_EDITED";
-                Of<TextBox>(d, "titleTxt").Text = "Edited title";
-                Of<ComboBox>(d, "categoryCmbBx").SelectedItem = MLReportCategory.Performance;
-                Of<Button>(d, "okBtn").PerformClick();
+                shownCode = Find<TextBox>(d, "codeTxt").Text;
+                Find<TextBox>(d, "codeTxt").Text = "CR_EDITED";
+                Find<TextBox>(d, "titleTxt").Text = "Edited title";
+                Find<ComboBox>(d, "categoryCmbBx").SelectedItem = MLReportCategory.Performance;
+                Find<Button>(d, "okBtn").PerformClick();
             });
-            w.Click("EditCustomReportBtn", Reports);
+            w.ClickAndWait("EditCustomReportBtn");
             var after = Definitions(farm).Select(XElement.Parse).ToList();
             Assert.Equal((string)before[1].Attribute("Code"), shownCode);
             Assert.Equal("CR_EDITED", (string)after[1].Attribute("Code"));
@@ -272,14 +270,14 @@ namespace DradeNo.Tests
             XElement shown = null;
             w.Answer<CustomReportEdit>(d =>
             {
-                var box = Of<TextBox>(d, "xmlTxt");
+                var box = Find<TextBox>(d, "xmlTxt");
                 shown = XElement.Parse(box.Text);
                 var changed = new XElement(shown);
                 changed.Element("Query").Value = query;
                 box.Text = changed.ToString();
-                Of<Button>(d, "okBtn").PerformClick();
+                Find<Button>(d, "okBtn").PerformClick();
             });
-            w.Click("button2", Reports);
+            w.ClickAndWait("button2");
             var after = Definitions(farm);
             var expected = XElement.Parse(before[0]);
             Assert.True(XNode.DeepEquals(expected, shown));
@@ -293,7 +291,7 @@ namespace DradeNo.Tests
         {
             var before = Definitions(farm);
             SelectReport(w, 0);
-            w.Click("RemoveCustomReportBtn", Reports);
+            w.ClickAndWait("RemoveCustomReportBtn");
             Assert.Equal(before.Skip(1), Definitions(farm));
             Assert.Equal(Codes(before.Skip(1)), GridCodes(w));
         });
@@ -303,7 +301,7 @@ namespace DradeNo.Tests
         {
             string file = farm.PathOf("reports.xml");
             w.AnswerFile(file);
-            Assert.Contains(file, w.Click("ExportCustomReportsBtn", null, 1).Single());
+            Assert.Contains(file, w.ClickAndWait("ExportCustomReportsBtn", 1).Single());
             Assert.NotEmpty(Definitions(farm));
             Assert.Equal(Definitions(farm), XElement.Parse(File.ReadAllText(file)).Elements().Select(e => e.Value));
         });
@@ -316,7 +314,7 @@ namespace DradeNo.Tests
             string file = farm.PathOf("import.xml");
             File.WriteAllText(file, new XElement("CustomReports", new XElement("CustomReport", valid), new XElement("CustomReport", "<NotAReport />")).ToString());
             w.AnswerFile(file);
-            w.Click("ImportCustomReportsBtn", Reports, 1);
+            w.ClickAndWait("ImportCustomReportsBtn", 1);
             Assert.Equal(before.Concat(new[] { valid }), Definitions(farm));
             Assert.Equal(Codes(Definitions(farm)), GridCodes(w));
         });
@@ -327,165 +325,18 @@ namespace DradeNo.Tests
             MLConfig.Local.CustomReports.Add("<ReportDefinition Code=\"CR_OTHER\" Category=\"Custom\"><Title>Other</Title><Description /><Query>SELECT 3</Query></ReportDefinition>");
             MLConfig.Local.Update();
             Assert.NotEqual(Codes(Definitions(farm)), GridCodes(w));
-            w.Click("CustomReportsRefreshBtn", Reports);
+            w.ClickAndWait("CustomReportsRefreshBtn");
             Assert.Equal(Codes(Definitions(farm)), GridCodes(w));
         });
 
-        /// <summary>A fresh farm, prepared by arrange, and MainForm on it with the tab selected.</summary>
-        static void Run(int tab, Action<Farm, Window> test, Action<Farm> arrange = null)
+        /// <summary>A fresh farm, prepared by arrange, and MainForm on it with the tab selected and no message shown.</summary>
+        static void Run(int tab, Action<Farm, MainWindow> test, Action<Farm> arrange = null)
         {
-            using (var farm = new Farm())
+            using (var w = new MainWindow(arrange, tab))
             {
-                Environment.SetEnvironmentVariable("SP_FARM_HOME", farm.Home);
-                arrange?.Invoke(farm);
-                using (var w = new Window(farm, tab))
-                {
-                    test(farm, w);
-                }
+                Assert.True(w.Messages.Count == 0, "Messages: " + string.Join(" / ", w.Messages));
+                test(w.Farm, w);
             }
-        }
-
-        /// <summary>MainForm shown on a farm, with a timer that answers the dialogs its jobs open.</summary>
-        sealed class Window : IDisposable
-        {
-            public readonly MainForm Form;
-            readonly List<string> messages = new List<string>();
-            readonly List<Exception> errors = new List<Exception>();
-            readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            readonly HashSet<Form> seen = new HashSet<Form>();
-            Func<Form, bool> match;
-            Action<Form> answer;
-
-            public Window(Farm farm, int tab)
-            {
-                // As in Program.Main, exceptions of the message loop go to a handler (there: shown, then exit).
-                Application.ThreadException += OnError;
-                Form = new MainForm();
-                timer.Tick += (s, e) => Watch();
-                timer.Start();
-                Form.Show();
-                Get<TabControl>("mainTab").SelectedIndex = tab;
-                // Every tab has loaded, without a message, before the test clicks.
-                Wait(typeof(MainForm).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => f.Name.StartsWith("is_") && f.Name.EndsWith("Loading")).Select(f => f.Name).ToArray());
-                Assert.True(messages.Count == 0, "Messages: " + string.Join(" / ", messages));
-            }
-
-            public T Get<T>(string name) => Of<T>(Form, name);
-
-            /// <summary>
-            /// Clicks the button, pumps until the loading flag is down and returns the texts of the
-            /// message boxes shown meanwhile, which must be as many as expected.
-            /// </summary>
-            public List<string> Click(string button, string loading, int count = 0)
-            {
-                int before = messages.Count;
-                Get<Button>(button).PerformClick();
-                Wait(loading);
-                var shown = messages.Skip(before).ToList();
-                Assert.True(shown.Count == count, "Messages: " + string.Join(" / ", shown));
-                return shown;
-            }
-
-            public void Answer<T>(Action<T> act) where T : Form
-            {
-                match = f => f is T;
-                answer = f => act((T)f);
-            }
-
-            /// <summary>Answers the next file dialog (Mono's own form) with the path, as a user types it.</summary>
-            public void AnswerFile(string path)
-            {
-                match = f => Field(f, "owner") is FileDialog;
-                answer = f =>
-                {
-                    var dialog = Field(f, "owner");
-                    ((ComboBox)Field(dialog, "fileNameComboBox")).Text = path;
-                    ((Button)Field(dialog, "openSaveButton")).PerformClick();
-                };
-            }
-
-            public void Wait(params string[] flags)
-            {
-                foreach (var flag in flags.Where(f => f != null))
-                {
-                    Until(() => !Of<bool>(Form, flag), flag);
-                }
-                Until(() => answer == null, "the dialog");
-                var settle = DateTime.Now.AddMilliseconds(300);
-                Until(() => DateTime.Now > settle, "settling");
-                Assert.True(errors.Count == 0, "The program failed: " + string.Join(Environment.NewLine, errors));
-            }
-
-            void OnError(object sender, ThreadExceptionEventArgs e) => errors.Add(e.Exception);
-
-            void Until(Func<bool> done, string what)
-            {
-                var end = DateTime.Now.AddSeconds(120);
-                while (!done())
-                {
-                    if (DateTime.Now > end)
-                    {
-                        throw new TimeoutException("Waited for " + what + "; messages: " + string.Join(" / ", messages));
-                    }
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
-            }
-
-            /// <summary>Answers the expected dialog; notes and closes any other (message boxes).</summary>
-            void Watch()
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                {
-                    if (f == Form || f.GetType().Name == "LoadingForm" || !f.Visible || !seen.Add(f))
-                    {
-                        continue;
-                    }
-                    if (answer != null && match(f))
-                    {
-                        var act = answer;
-                        answer = null;
-                        f.BeginInvoke((Action)(() => act(f)));
-                    }
-                    else
-                    {
-                        messages.Add(f.GetType().Name + ": " + (Field(f, "msgbox_text") ?? f.Text));
-                        f.BeginInvoke((Action)f.Close);
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-                timer.Stop();
-                timer.Dispose();
-                Application.ThreadException -= OnError;
-                Form.Close();
-                Form.Dispose();
-                Application.DoEvents();
-            }
-        }
-
-        /// <summary>A control or flag of a form, by the name of its field.</summary>
-        static T Of<T>(Form form, string name)
-        {
-            var field = form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            Assert.True(field != null, form.GetType().Name + " has no " + name);
-            return (T)field.GetValue(form);
-        }
-
-        static object Field(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    return field.GetValue(target);
-                }
-            }
-            return null;
         }
 
         static void Deploy(Farm farm)
@@ -498,7 +349,7 @@ namespace DradeNo.Tests
         /// <summary>The add-on's web.config modifications in farm.xml, once per web.config of their service.</summary>
         static List<(bool Content, string XPath, string WebConfig)> Modifications(Farm farm)
         {
-            var xml = Xml(farm);
+            var xml = farm.Xml();
             return (from service in Objects(xml, "SPWebService")
                     from m in service.Elements("m_WebConfigModifications").Elements("Item")
                     where (string)m.Element("m_Owner") == MLWebModificationsInfo.owner
@@ -508,17 +359,17 @@ namespace DradeNo.Tests
                     select ((string)service.Attribute("Name") == "", m.Element("m_Path").Value + "/" + m.Element("m_Name").Value, farm.PathOf(path.Value, "web.config"))).ToList();
         }
 
-        static List<(bool, string)> GridMods(Window w)
+        static List<(bool, string)> GridMods(MainWindow w)
         {
             return w.Get<DataGridView>("webConfigModifications").Rows.Cast<DataGridViewRow>()
                 .Select(r => (Cell(r, CommonStrings.WebModTblWebService) == CommonStrings.WebModContent, Cell(r, CommonStrings.WebModTblPath) + "/" + Cell(r, CommonStrings.WebModTblName))).ToList();
         }
 
         /// <summary>Switches to the manual mode and selects the row of the web.config.</summary>
-        static DataGridView ManualGrid(Window w, string path)
+        static DataGridView ManualGrid(MainWindow w, string path)
         {
             w.Get<RadioButton>("manualWcRb").Checked = true;
-            w.Wait(WebMods);
+            w.Settle();
             var grid = w.Get<DataGridView>("manualWebConfigGrid");
             grid.ClearSelection();
             grid.Rows.Cast<DataGridViewRow>().Single(r => Path.GetFullPath(Cell(r, "Path")) == path).Selected = true;
@@ -548,81 +399,54 @@ namespace DradeNo.Tests
         /// <summary>Ids of the features activated in WSS_Content that no feature definition of the farm has.</summary>
         static List<Guid> MissingFeatures(Farm farm)
         {
-            var defined = Objects(Xml(farm), "SPFeatureDefinition").Select(d => Guid.Parse((string)d.Attribute("Id")));
+            var defined = Objects(farm.Xml(), "SPFeatureDefinition").Select(d => Guid.Parse((string)d.Attribute("Id")));
             return Ids(farm, "SELECT [FeatureId] FROM [dbo].[Features]").Except(defined).ToList();
         }
 
         /// <summary>Type ids of the web parts in WSS_Content whose type cannot be loaded.</summary>
         static List<Guid> MissingWebParts(Farm farm)
         {
-            return Query(farm, "SELECT [tp_WebPartTypeId], [tp_Class], [tp_Assembly] FROM [dbo].[AllWebParts]")
-                .Where(r => Type.GetType(r[1] + ", " + r[2], false) == null).Select(r => (Guid)r[0]).Distinct().OrderBy(g => g).ToList();
+            return farm.Sql("WSS_Content", "SELECT [tp_WebPartTypeId], [tp_Class], [tp_Assembly] FROM [dbo].[AllWebParts]")
+                .Where(r => Type.GetType(r["tp_Class"] + ", " + r["tp_Assembly"], false) == null).Select(r => Guid.Parse(r["tp_WebPartTypeId"])).Distinct().OrderBy(g => g).ToList();
         }
 
-        static List<Guid> Ids(Farm farm, string sql) => Query(farm, sql).Select(r => (Guid)r[0]).OrderBy(g => g).ToList();
+        static List<Guid> Ids(Farm farm, string sql) => farm.Sql("WSS_Content", sql).Select(r => Guid.Parse(r.Values.First())).OrderBy(g => g).ToList();
 
-        static List<object[]> Query(Farm farm, string sql)
-        {
-            var result = new List<object[]>();
-            using (var connection = new SqlConnection(farm.ConnectionString("WSS_Content")))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        result.Add(row);
-                    }
-                }
-            }
-            return result;
-        }
-
-        static List<Guid> Listed(Window w, string list)
+        static List<Guid> Listed(MainWindow w, string list)
         {
             return w.Get<CheckedListBox>(list).Items.Cast<object>()
                 .Select(i => i is CheckedListItemFeatureReference f ? f.featureReference.m_id : ((CheckedListItemWebPartReference)i).webPartReference.m_id).OrderBy(g => g).ToList();
         }
 
-        static void Check(Window w, string list, Guid id) => w.Get<CheckedListBox>(list).SetItemChecked(Listed(w, list).IndexOf(id), true);
+        static void Check(MainWindow w, string list, Guid id) => w.Get<CheckedListBox>(list).SetItemChecked(Listed(w, list).IndexOf(id), true);
 
         /// <summary>Each site collection's URL and whether the add-on's site feature for its UI version is active.</summary>
         static Dictionary<string, bool> SiteStates(Farm farm)
         {
-            var xml = Xml(farm);
+            var xml = farm.Xml();
             var definitions = Objects(xml, "SPFeatureDefinition").ToDictionary(d => (string)d.Attribute("Name"), d => (string)d.Attribute("Id"));
             return Objects(xml, "SPSiteData").ToDictionary(s => (string)s.Attribute("Name"), s =>
                 s.Descendants("Item").Any(i => i.Value == definitions[(int)s.Element("m_UIVersion") <= 4 ? "MLStatSite14" : "MLStatSite"]));
         }
 
         /// <summary>The data collection list: each site's URL and whether it is checked.</summary>
-        static List<KeyValuePair<string, bool>> Shown(Window w)
+        static List<KeyValuePair<string, bool>> Shown(MainWindow w)
         {
             var list = w.Get<CheckedListBox>(SiteList);
             return list.Items.Cast<SiteFeatureStatus>().Select((s, i) => new KeyValuePair<string, bool>(s.Url, list.GetItemChecked(i))).ToList();
         }
 
-        static List<string> Definitions(Farm farm) => Objects(Xml(farm), "MLConfig").Single().Element("m_CustomReports").Elements("Item").Select(i => i.Value).ToList();
+        static List<string> Definitions(Farm farm) => Objects(farm.Xml(), "MLConfig").Single().Element("m_CustomReports").Elements("Item").Select(i => i.Value).ToList();
 
         static List<string> Codes(IEnumerable<string> reports) => reports.Select(r => (string)XElement.Parse(r).Attribute("Code")).ToList();
 
-        static List<string> GridCodes(Window w) => w.Get<DataGridView>("customReportsGrid").Rows.Cast<DataGridViewRow>().Select(r => Cell(r, "Code")).ToList();
+        static List<string> GridCodes(MainWindow w) => w.Get<DataGridView>("customReportsGrid").Rows.Cast<DataGridViewRow>().Select(r => Cell(r, "Code")).ToList();
 
-        static void SelectReport(Window w, int index)
+        static void SelectReport(MainWindow w, int index)
         {
             var grid = w.Get<DataGridView>("customReportsGrid");
             grid.ClearSelection();
             grid.Rows[index].Selected = true;
-        }
-
-        static XDocument Xml(Farm farm) => XDocument.Load(farm.PathOf("farm.xml"));
-
-        static IEnumerable<XElement> Objects(XDocument xml, string type)
-        {
-            return xml.Root.Elements("Object").Where(o => ((string)o.Attribute("Type")).Split(',')[0].EndsWith("." + type));
         }
     }
 }
