@@ -1,3 +1,5 @@
+using MAPILab.SfenmeBex.Statistics.Administration;
+using MAPILab.SfenmeBex.Statistics.Reports.Helpers;
 using MAPILab.SharePoint.Statistics.Administration;
 using MAPILab.SharePoint.Statistics.Reports.Helpers;
 using System.Collections.Generic;

@@ -966,8 +966,6 @@ namespace DradeNo
             this.customReportsGrid.Name = "customReportsGrid";
             this.customReportsGrid.ReadOnly = true;
             this.customReportsGrid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            // The row index is the index into the stored custom reports, so the rows keep their order.
-            this.customReportsGrid.ColumnAdded += (sender, e) => e.Column.SortMode = DataGridViewColumnSortMode.NotSortable;
             // NewCustomReportBtn
             this.NewCustomReportBtn.Dock = DockStyle.Fill;
             this.NewCustomReportBtn.Name = "NewCustomReportBtn";
