@@ -95,13 +95,14 @@ namespace DradeNo {
                     UpdateTable(connect, string.Format("select {0} from [dbo].[{1}]", string.Format(" Id,{0} ", string.Join(",", fieldsSP)), report), fieldsSP, null, null);
                 }
 
-                // This table is keyed by month, site and web, not by Id, so those three columns
-                // identify the row in the update.
+                // This table is keyed by month, site and web, not by Id; SPUserVersionId is added
+                // because several rows for one month, site and web can belong to different users.
                 UpdateTable(connect, "select * from [dbo].[ReportMonthlyTrafficSources]", fieldsSP,
-                    "UPDATE [dbo].[ReportMonthlyTrafficSources] SET [CanonicalName] = @p1, [ADAccountName] = @p2, [SPUserName] = @p3, [SPAccountName] = @p4 WHERE ([Month] = @p5 AND [SiteGuid]=@p6 AND [WebGuid] = @p7)", new[]{
+                    "UPDATE [dbo].[ReportMonthlyTrafficSources] SET [CanonicalName] = @p1, [ADAccountName] = @p2, [SPUserName] = @p3, [SPAccountName] = @p4 WHERE ([Month] = @p5 AND [SiteGuid]=@p6 AND [WebGuid] = @p7 AND [SPUserVersionId] = @p8)", new[]{
                     "Month",
                     "SiteGuid",
-                    "WebGuid"
+                    "WebGuid",
+                    "SPUserVersionId"
                 });
             }
         }
@@ -185,10 +186,9 @@ namespace DradeNo {
                     "Notes",
                     "Title"
                 };
-                // The pattern "like '%' + @login" matches every login that ends with the given
-                // text, so a short value can match several users. Any % or _ in the login acts as
-                // a wildcard.
-                UpdateTable(connect, "select spuv.* from [dbo].[SPUsersVersions] spuv LEFT JOIN [dbo].[SPUsers] spu ON spuv.UserId = spu.Id WHERE spu.Login like '%' + @login", fieldsSP,
+                // A login matches as given or after the "|" of its claims form, such as
+                // "i:0#.w|domain\user". Any % or _ in the login acts as a wildcard there.
+                UpdateTable(connect, "select spuv.* from [dbo].[SPUsersVersions] spuv LEFT JOIN [dbo].[SPUsers] spu ON spuv.UserId = spu.Id WHERE (spu.Login = @login or spu.Login like '%|' + @login)", fieldsSP,
                     "UPDATE [dbo].[SPUsersVersions] SET [Name] = @p1, [Email] = @p2, [Notes] = @p3, [Title] = @p4 WHERE ([Id] = @p5)", new[]{
                     "Id"
                 }, login);
@@ -196,7 +196,7 @@ namespace DradeNo {
                 fieldsSP = new[] {
                     "Login"
                 };
-                UpdateTable(connect, "select * from [dbo].[SPUsersProfileVersions] WHERE [Login] like '%' + @login", fieldsSP,
+                UpdateTable(connect, "select * from [dbo].[SPUsersProfileVersions] WHERE ([Login] = @login or [Login] like '%|' + @login)", fieldsSP,
                     "UPDATE [dbo].[SPUsersProfileVersions] SET [Login] = @p1 WHERE ([Id] = @p2)", new[]{
                     "Id"
                 }, login);
@@ -214,7 +214,7 @@ namespace DradeNo {
                                 (
 	                                select distinct aduv.Id from [dbo].[ADUsersVersions] aduv 
 	                                inner join [dbo].[SPUsersVersions] spuv on aduv.Id = spuv.ADUserVersion 
-	                                inner join [dbo].[SPUsers] spu on spuv.UserId = spu.Id where spu.Login like '%' + @login
+	                                inner join [dbo].[SPUsers] spu on spuv.UserId = spu.Id where (spu.Login = @login or spu.Login like '%|' + @login)
                                 ) as aduId 
                                 left join [dbo].[ADUsersVersions] aduv on aduId.Id = aduv.Id";
                 UpdateTable(connect, query, fieldsSP,
@@ -236,7 +236,7 @@ namespace DradeNo {
                                 (
 	                                select distinct adov.Id from [dbo].[ADObjectsVersions] adov 
 	                                inner join [dbo].[SPUsersVersions] spuv on adov.Id = spuv.ADUserVersion 
-	                                inner join [dbo].[SPUsers] spu on spuv.UserId = spu.Id where spu.Login like '%' + @login
+	                                inner join [dbo].[SPUsers] spu on spuv.UserId = spu.Id where (spu.Login = @login or spu.Login like '%|' + @login)
                                 ) as adoId 
                                 left join [dbo].[ADObjectsVersions] adov on adoId.Id = adov.Id";
                 UpdateTable(connect, query, fieldsSP,
@@ -250,7 +250,7 @@ namespace DradeNo {
                 };
                 // SPUsers comes after the SPUsers versions, AD user and AD object steps, whose
                 // queries find their rows through SPUsers.Login, which this step hashes.
-                UpdateTable(connect, "select * from [dbo].[SPUsers] WHERE [Login] like '%' + @login", fieldsSP,
+                UpdateTable(connect, "select * from [dbo].[SPUsers] WHERE ([Login] = @login or [Login] like '%|' + @login)", fieldsSP,
                     "UPDATE [dbo].[SPUsers] SET [Login] = @p1, [FormattedLogin] = @p2 WHERE ([Id] = @p3)", new[]{
                     "Id"
                 }, login);
@@ -258,7 +258,7 @@ namespace DradeNo {
                 fieldsSP = new[] {
                     "UserName"
                 };
-                UpdateTable(connect, "select * from [dbo].[Identities] where UserName like '%' + @login", fieldsSP,
+                UpdateTable(connect, "select * from [dbo].[Identities] where (UserName = @login or UserName like '%|' + @login)", fieldsSP,
                     "update [dbo].[Identities] set [UserName] = @p1 WHERE ([Id] = @p2)", new[]{
                         "Id"
                     }, login);
@@ -267,7 +267,7 @@ namespace DradeNo {
                     "Login",
                     "Name"
                 };
-                UpdateTable(connect, "select * from [dbo].[SPUsersProfiles] where [Login] like '%' + @login", fieldsSP,
+                UpdateTable(connect, "select * from [dbo].[SPUsersProfiles] where ([Login] = @login or [Login] like '%|' + @login)", fieldsSP,
                     "update [dbo].[SPUsersProfiles] set [Login] = @p1, [Name] = @p2 where ([Id] = @p3)", new[]{
                         "Id"
                     }, login);
@@ -281,14 +281,14 @@ namespace DradeNo {
 
                 foreach (var report in new List<string>() { "ReportVisitsWeb", "ReportVisitsSite", "ReportSearches", "ReportPageviews", "ReportMonthlyTopContent", "ReportListItemsUsage", "ReportDocumentsUsage" }) {
                     // Report rows are matched on SPAccountName only, and are updated by Id.
-                    UpdateTable(connect, string.Format("select {0} from [dbo].[{1}] where [{2}] like '%' + @login", string.Format(" Id,{0} ", string.Join(",", fieldsSP)), report, "SPAccountName"), fieldsSP, $"update [dbo].[{report}] SET [CanonicalName] = @p1, [ADAccountName] = @p2, [SPUserName] = @p3, [SPAccountName] = @p4 where ([Id] = @p5)", new[]{
+                    UpdateTable(connect, string.Format("select {0} from [dbo].[{1}] where ([{2}] = @login or [{2}] like '%|' + @login)", string.Format(" Id,{0} ", string.Join(",", fieldsSP)), report, "SPAccountName"), fieldsSP, $"update [dbo].[{report}] SET [CanonicalName] = @p1, [ADAccountName] = @p2, [SPUserName] = @p3, [SPAccountName] = @p4 where ([Id] = @p5)", new[]{
                         "Id"
                     }, login);
                 }
 
                 // SPUserVersionId is added to the key because several rows for one month, site and
                 // web can belong to different user versions.
-                UpdateTable(connect, "select * from [dbo].[ReportMonthlyTrafficSources] where [SPAccountName] like '%' + @login", fieldsSP,
+                UpdateTable(connect, "select * from [dbo].[ReportMonthlyTrafficSources] where ([SPAccountName] = @login or [SPAccountName] like '%|' + @login)", fieldsSP,
                     "UPDATE [dbo].[ReportMonthlyTrafficSources] SET [CanonicalName] = @p1, [ADAccountName] = @p2, [SPUserName] = @p3, [SPAccountName] = @p4 WHERE ([Month] = @p5 AND [SiteGuid]=@p6 AND [WebGuid] = @p7 AND [SPUserVersionId] = @p8)", new[]{
                     "Month",
                     "SiteGuid",

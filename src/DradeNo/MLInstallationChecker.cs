@@ -840,7 +840,7 @@ namespace DradeNo
         private static bool IsServerAvailable(string machineName)
         {
             bool retVal = false;
-            Ping ping = new Ping();
+            using Ping ping = new Ping();
             try
             {
                 // Waits up to 10 seconds per server. A PingException, for example an unresolvable
@@ -886,12 +886,13 @@ namespace DradeNo
             managementScope.Connect();
 
             ObjectQuery oquery = new ObjectQuery(queryString);
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(managementScope, oquery);
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(managementScope, oquery);
+            using ManagementObjectCollection items = searcher.Get();
 
             string winDir = string.Empty;
             // If the query returns several objects the last one wins. If it returns none the
             // result stays empty, and the GAC paths then resolve against the share root.
-            foreach (ManagementObject item in searcher.Get())
+            foreach (ManagementObject item in items)
             {
                 winDir = item["windowsdirectory"].ToString();
             }
@@ -908,10 +909,11 @@ namespace DradeNo
             managementScope.Connect();
 
             ObjectQuery oquery = new ObjectQuery(queryString);
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(managementScope, oquery);
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(managementScope, oquery);
+            using ManagementObjectCollection items = searcher.Get();
 
             bool retVal = false;
-            foreach (ManagementObject item in searcher.Get())
+            foreach (ManagementObject item in items)
             {
                 // Counts as 64-bit only on OS major version 6 or later whose architecture text
                 // contains "64"; for example "6.1.7601" with "64-bit" gives true. Older systems

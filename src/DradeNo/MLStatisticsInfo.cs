@@ -730,13 +730,10 @@ namespace DradeNo
         }
 
         /// <summary>
-        /// Every exception, including a missing site or feature definition, is reported as false,
-        /// not thrown.
+        /// An exception, such as a missing site or feature definition, is thrown to the caller.
         /// </summary>
         private static bool HasSiteFeature(Guid siteId)
         {
-            try
-            {
             // Compares definition IDs over the activated features rather than indexing by ID, so a
             // site where the feature is not active just falls through to false.
             using (SPSite site = new SPSite(siteId))
@@ -750,8 +747,6 @@ namespace DradeNo
                         }
                     }
                 }
-            }
-            catch { }
             return false;
         }
 
@@ -774,9 +769,8 @@ namespace DradeNo
         }
 
         /// <summary>
-        /// Returns at once if the feature is already active. Because HasSiteFeature(Guid) also
-        /// returns false on any error, Add can still be reached in that case and may throw to the
-        /// caller.
+        /// Returns at once if the feature is already active. An error in that check is thrown to
+        /// the caller.
         /// </summary>
         public static void ActivateFeature(Guid siteId)
         {
@@ -821,8 +815,8 @@ namespace DradeNo
         }
 
         /// <summary>
-        /// Does nothing unless the feature is found, and any error in that check counts as not
-        /// found. The definition removed follows the same UI version rule as activation.
+        /// Does nothing unless the feature is found; an error in that check is thrown to the
+        /// caller. The definition removed follows the same UI version rule as activation.
         /// </summary>
         public static void DeactivateFeature(Guid siteId)
         {

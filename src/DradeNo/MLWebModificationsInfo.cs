@@ -78,12 +78,13 @@ namespace DradeNo
         }
 
         /// <summary>
-        /// Removes the entry and applies the changes without calling webService.Update(), unlike
-        /// the other removal paths here.
+        /// Removes the entry, persists it with Update, then applies the changes, as the other
+        /// removal paths here do.
         /// </summary>
         private static bool DeleteWebMod(SPWebService webService, SPWebConfigModification spWebConfMod)
         {
             bool result = webService.WebConfigModifications.Remove(spWebConfMod);
+            webService.Update();
             MLStatisticsUtils.ApplyWebConfigModifications(webService);
             return result;
         }

@@ -42,9 +42,9 @@ namespace DradeNo
             }
             else
             {
-                // In GUI mode the process's own main window is hidden before the form is created,
+                // In GUI mode the process's console window is hidden before the form is created,
                 // so only the form stays visible.
-                var windowHandle = Process.GetCurrentProcess().MainWindowHandle;
+                var windowHandle = GetConsoleWindow();
                 ShowWindow(windowHandle, SW_HIDE);
                 Console.WriteLine("gui version started");
                 // These handlers are registered before Application.Run so that exceptions thrown
@@ -277,8 +277,13 @@ namespace DradeNo
             }
             else if(args[0].Equals("-config", StringComparison.InvariantCultureIgnoreCase))
             {
-                // Reads args[2] before checking the subcommand; a missing file argument throws
-                // here, and nothing catches it in this branch.
+                // Reads args[2] before checking the subcommand; without it the syntax hint is
+                // printed instead.
+                if (args.Length < 3)
+                {
+                    Console.WriteLine("For information about syntax use -help argument.");
+                    return;
+                }
                 string fPath = args[2];
                 if (args[1].Equals("save", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -445,7 +450,7 @@ namespace DradeNo
                 System.Reflection.AssemblyName aName = new System.Reflection.AssemblyName(args.Name);
                 // Satellite resource lookups for these names return null instead of terminating,
                 // so a missing localization does not close the app.
-                if (aName.CultureInfo != null && aName.CultureInfo.Name != "neutral") return null;
+                if (aName.CultureInfo != null && aName.CultureInfo.Name != "") return null;
                 if (aName.Name.EndsWith(".resources")) return null;
                 // Exit code 0 is returned even though a required library is missing.
                 Environment.Exit(0);

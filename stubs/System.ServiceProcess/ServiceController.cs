@@ -20,7 +20,7 @@ namespace System.ServiceProcess
     /// Stop and Start write StopPending / StartPending; the next read of a pending service finds it
     /// completed (Stopped / Running), as the service control manager would.
     /// </summary>
-    public class ServiceController
+    public class ServiceController : System.ComponentModel.Component
     {
         readonly string name, machineName;
         ServiceControllerStatus? status;

@@ -170,6 +170,16 @@ namespace DradeNo.Tests
                         Assert.Equal(File.ReadAllBytes(resource), File.ReadAllBytes(Path.Combine(target, Path.GetFileName(resource))));
                     }
                 }
+
+                // -wmi starts the command on each content server (this machine), which copies them again.
+                string copied = Path.Combine(farm.PathOf(Objects(farm.Xml(), "SPWebApplication").First().Descendants("m_Path").Single().Value, "App_GlobalResources"), Path.GetFileName(resources[0]));
+                File.Delete(copied);
+                Assert.Contains("Command started successfully...", farm.Run("copy-appbincontent", "-wmi"));
+                for (int i = 0; i < 600 && !File.Exists(copied); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+                Assert.True(File.Exists(copied));
             }
         }
 

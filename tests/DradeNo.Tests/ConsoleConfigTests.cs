@@ -13,7 +13,7 @@ namespace DradeNo.Tests
         {
             using (var farm = new Farm())
             {
-                string saved = farm.PathOf("config.xml"), again = farm.PathOf("again.xml");
+                string saved = farm.PathOf("config.xml"), again = farm.PathOf("again.xml"), load = farm.PathOf("load.xml");
                 farm.Run("-config", "save", saved);
                 var config = Config(farm);
                 var file = XDocument.Load(saved).Root;
@@ -31,7 +31,12 @@ namespace DradeNo.Tests
                     changed.Element("m_CustomReports").RemoveNodes();
                     return xml.ToString();
                 });
-                farm.Run("-config", "load", saved);
+                // A policy that this version does not have is skipped.
+                var policies = XElement.Parse(file.Element("Policies").Value);
+                policies.Add(new XElement("Policy", new XAttribute("name", "noSuchPolicy"), "1"));
+                file.Element("Policies").Value = policies.ToString();
+                file.Save(load);
+                farm.Run("-config", "load", load);
                 config = Config(farm);
                 Assert.Equal(cacheLimit, config.Element("m_Policies").Element("cacheLimit").Value);
                 Assert.Equal(reports, config.Element("m_CustomReports").Elements().Select(e => e.Value));

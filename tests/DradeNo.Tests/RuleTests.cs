@@ -48,6 +48,9 @@ namespace DradeNo.Tests
                 {
                     connection.Open();
                     new SqlCommand("UPDATE [dbo].[SPUsersVersions] SET [Notes] = N'Hidden from the directory' WHERE [Id] = 3", connection).ExecuteNonQuery();
+                    // A second user's traffic in the month, site and web of Bob's.
+                    new SqlCommand("INSERT INTO [dbo].[ReportMonthlyTrafficSources] ([Month], [SiteGuid], [WebGuid], [SPUserVersionId], [Visits], [CanonicalName], [ADAccountName], [SPUserName], [SPAccountName]) "
+                        + "VALUES ('2024-05-01', '940d8159-5e2f-4bad-a172-fecb6e792268', '1b6f0e2d-3c4a-4e8b-9f7d-5a2c8e1b0d49', 3, 1, N'example.com/Staff/Carol White', N'carol', N'Carol White', N'i:0#.w|example\\carol')", connection).ExecuteNonQuery();
                 }
                 var before = Snapshot(farm);
                 var adUsers = new HashSet<string>(before["ADUsersVersions"].Select(r => r["Id"]));
@@ -64,17 +67,25 @@ namespace DradeNo.Tests
         }
 
         [Fact]
-        public void EncryptSingleUserHidesOnlyTheRowsOfLoginsEndingWithIt()
+        public void EncryptSingleUserHidesOnlyTheRowsOfThatLogin()
         {
             using (var farm = Open())
             {
+                using (var connection = new SqlConnection(farm.ConnectionString("MLStatistics")))
+                {
+                    connection.Open();
+                    // Another user whose login ends with the same text.
+                    new SqlCommand("INSERT INTO [dbo].[SPUsers] ([Id], [Login], [FormattedLogin]) VALUES (5, N'i:0#.w|subexample\\bob', N'SUBEXAMPLE\\bob')", connection).ExecuteNonQuery();
+                    new SqlCommand("UPDATE [dbo].[ReportSearches] SET [SPAccountName] = N'i:0#.w|subexample\\bob' WHERE [ADAccountName] = N'carol'", connection).ExecuteNonQuery();
+                }
                 var before = Snapshot(farm);
                 Assert.Throws<ArgumentException>(() => MLEncryption.EncryptSingleUser(new string('x', 66)));
                 MLEncryption.EncryptSingleUser(new string('x', 65));
                 AssertHidden(before, Snapshot(farm), (table, row) => false);
 
                 const string login = "example\\bob";
-                Func<string, bool> ends = v => v != null && v.EndsWith(login, StringComparison.OrdinalIgnoreCase);
+                // The login as given, or after the "|" of its claims form.
+                Func<string, bool> ends = v => v != null && (v.Equals(login, StringComparison.OrdinalIgnoreCase) || v.EndsWith("|" + login, StringComparison.OrdinalIgnoreCase));
                 var users = new HashSet<string>(before["SPUsers"].Where(r => ends(r["Login"])).Select(r => r["Id"]));
                 var adIds = new HashSet<string>(before["SPUsersVersions"].Where(r => users.Contains(r["UserId"])).Select(r => r["ADUserVersion"]).Where(v => v != null));
                 Assert.Single(users);

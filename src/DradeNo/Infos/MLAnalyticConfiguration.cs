@@ -211,9 +211,9 @@ namespace DradeNo.Infos
                             string value = reader.ReadElementContentAsString();
 
                             FieldInfo info = policies.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public);
-                            // IsFieldPersisted is given the field lookup result, so the name
-                            // attribute must match a public instance field.
-                            if (IsFieldPersisted(info))
+                            // A name that matches no public instance field gives null and is
+                            // skipped.
+                            if (info != null && IsFieldPersisted(info))
                             {
                                 bool reportSecurityDataTypeCollectionField = info.FieldType == typeof(MLReportSecurityDataTypeCollection);
                                 // Lists are stored joined by '&', so an item value containing '&'

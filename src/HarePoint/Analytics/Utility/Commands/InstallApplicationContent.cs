@@ -74,13 +74,13 @@ namespace HarePoint.Analytics.Utility.Commands
 		}
 
 		/// <summary>
-		/// Runs this same executable remotely with "-o copyappbincontent". A failure on one server
+		/// Runs this same executable remotely with this command. A failure on one server
 		/// is reported, and the loop goes on to the next.
 		/// </summary>
 		void CopyAppBinContentWMI()
 		{
 			var contentService = SPWebService.ContentService;
-			var remoteCommand = string.Format("{0} -o {1}", Assembly.GetEntryAssembly().Location, "copyappbincontent");
+			var remoteCommand = string.Format("\"{0}\" {1}", Assembly.GetEntryAssembly().Location, "copy-appbincontent");
 
 			foreach (SPWebServiceInstance instance in contentService.Instances)
 			{
@@ -111,10 +111,10 @@ namespace HarePoint.Analytics.Utility.Commands
 			wmiScope.Connect();
 
 			// Create the class which we will use to create the process
-			var processClass = new ManagementClass(wmiPath);
+			using var processClass = new ManagementClass(wmiPath);
 
 			// Get the "in" parameters for the Create method, and set the commandline
-			ManagementBaseObject processParams = processClass.GetMethodParameters("Create");
+			using ManagementBaseObject processParams = processClass.GetMethodParameters("Create");
 			processParams["CommandLine"] = remoteCommand;
 
 			// Invoke the WMI Create method, thus spawning the command on the remote computer

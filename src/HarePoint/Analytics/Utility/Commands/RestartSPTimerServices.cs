@@ -36,7 +36,7 @@ namespace HarePoint.Analytics.Utility.Commands
 				try
 				{
 					var machineName = instance.Server.DisplayName;
-					ServiceController TimerService = new ServiceController(serviceName, machineName);
+					using ServiceController TimerService = new ServiceController(serviceName, machineName);
 					WriteObject("Restarting "+TimerServiceName+ " on server " + machineName + "...");
 					WriteObject("The "+ TimerServiceName + " is stopping.");
 					// Only a running service is restarted, so the stop-pending check below can
