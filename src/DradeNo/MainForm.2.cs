@@ -100,6 +100,8 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                this.GetLogBtn.Enabled = true;
+                this.DeactivateUlsLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving log records.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -127,6 +129,7 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                this.DeactivateGeneralLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving general information.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -217,6 +220,7 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                this.DeactivatePoliciesLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving blocked reports.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -238,6 +242,7 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                this.DeactivatePoliciesLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving blocked data types.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -266,6 +271,7 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                this.DeactivatePoliciesLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving permission settings.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -287,6 +293,7 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                this.DeactivatePoliciesLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving global filters.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -353,7 +360,11 @@ namespace DradeNo
 
         private void jobs_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (!e.Cancelled)
+            if (e.Error != null)
+            {
+                MessageBox.Show(string.Format("There was an error while retrieving timer jobs.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
+            }
+            else if (!e.Cancelled)
             {
                 // UpdateDataGridViewDataSource is used for the jobs grid, while policy grids
                 // assign DataSource directly.
@@ -373,6 +384,7 @@ namespace DradeNo
             this.GlobalWcRb.Enabled = true;
             if (e.Error != null)
             {
+                this.DeactivateWebConfModsLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving web.config modifications.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -394,6 +406,7 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                this.DeactivateTimerJobsLoading();
                 MessageBox.Show(string.Format("There was an error while retrieving timer job's history.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
@@ -515,6 +528,10 @@ namespace DradeNo
         {
             removeMissingFeauteres.Enabled = true;
             this.DeactivateMissingLoading();
+            if (e.Error != null)
+            {
+                MessageBox.Show(string.Format("There was an error while removing missing features.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
+            }
             // The list is reloaded after removal so removed items disappear. The reload clears the
             // list and turns the loading state back on.
             UpdateMissingFeatures();
@@ -555,6 +572,10 @@ namespace DradeNo
         {
             removeMissingWebparts.Enabled = true;
             this.DeactivateMissingLoading();
+            if (e.Error != null)
+            {
+                MessageBox.Show(string.Format("There was an error while removing missing web parts.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
+            }
             // The list is reloaded so that web parts removed in this run drop out of it.
             UpdateMissingWebParts();
         }
@@ -590,10 +611,11 @@ namespace DradeNo
         {
             if (e.Error != null)
             {
+                applyFeatures.Enabled = true;
+                this.DeactivateSiteCollectionLoading();
                 MessageBox.Show(string.Format("There was an error while activating feature.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
                 return;
             }
-            // The button is re-enabled only on success. The error path returns before this line.
             applyFeatures.Enabled = true;
             List<Guid> unauthorizedSites = (List<Guid>)e.Result;
             this.DeactivateSiteCollectionLoading();
@@ -708,7 +730,9 @@ namespace DradeNo
             if (selected[ReportPart.UlsLogs])
             {
                 bw.ReportProgress(70, InterfaceStrings.UlsLogTb);
-                sb.Append(MLULSLogsInfo.ReportULSLogs(reportFrom.Value, reportTo.Value));
+                // The date pickers are read on the window's thread.
+                DateTime[] range = (DateTime[])Invoke(new Func<DateTime[]>(() => new[] { reportFrom.Value, reportTo.Value }));
+                sb.Append(MLULSLogsInfo.ReportULSLogs(range[0], range[1]));
                 sb.Append(Environment.NewLine);
             }
             if (selected[ReportPart.InstallationCheck])
@@ -726,6 +750,10 @@ namespace DradeNo
         private void retractWebMods_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.DeactivateWebConfModsLoading();
+            if (e.Error != null)
+            {
+                MessageBox.Show(string.Format("There was an error while retracting web.config modifications.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
+            }
             // Reloading shows the modifications left after retraction. The reload also locks the
             // source choices again until it completes.
             UpdateWebConfigmodifications();

@@ -32,6 +32,10 @@ namespace DradeNo
             // Runs on the UI thread after the background deployment, re-enabling the button that
             // started it.
             DeactivateWebConfModsLoading();
+            if (e.Error != null)
+            {
+                MessageBox.Show(string.Format("There was an error while deploying web.config modifications.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
+            }
             UpdateWebConfigmodifications();
             DeployWebConfMods.Enabled = true;
         }
@@ -89,13 +93,13 @@ namespace DradeNo
         private void ActivateCustomReportsLoading()
         {
             is_CustomReportsLoading = true;
-            HideLoadingForm(CustomReportsTab);
+            ShowLoadingForm(CustomReportsTab);
         }
 
         private void DeactivateCustomReportsLoading()
         {
             is_CustomReportsLoading = false;
-            generateReport.Enabled = true;
+            generateReport.Enabled = !is_ReportLoading;
             HideLoadingForm(CustomReportsTab);
         }
 
@@ -397,7 +401,8 @@ namespace DradeNo
                     Font currentFont = (currentRow.HasDefaultCellStyle ? currentRow.DefaultCellStyle.Font : null)
                         ?? currentRow.InheritedStyle.Font ?? currentGrid.Font;
 
-                    currentRow.DefaultCellStyle.Font = new Font(currentFont, FontStyle.Bold);
+                    if (!currentFont.Bold)
+                        currentRow.DefaultCellStyle.Font = new Font(currentFont, FontStyle.Bold);
                 }
             }
 

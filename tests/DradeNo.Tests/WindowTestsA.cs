@@ -164,6 +164,8 @@ namespace DradeNo.Tests
                 long hits = w.Farm.Count(Name(stat), "Hits");
                 var dialog = w.Databases(Name(Parent(xml, Parent(xml, stat))), Name(stat));
                 w.Click(dialog, "detachBtn");
+                // A second click while the database detaches does nothing.
+                w.Click(dialog, "detachBtn");
                 w.UntilDone(dialog);
                 xml = w.Farm.Xml();
                 Assert.Equal(Guid.Empty, Guid.Parse((string)Config(xml).Element("m_StatDatabaseId")));
@@ -247,6 +249,10 @@ namespace DradeNo.Tests
                 w.Click("refreshJobs");
                 w.Until(w.Idle);
                 Assert.Equal(definition.IsDisabled ? CommonStrings.Disabled : CommonStrings.Enabled, w.Job(changed)[CommonStrings.JobsTblEnabled]);
+
+                // A load that fails is reported, and the tab is not left loading.
+                Microsoft.SharePoint.Administration.SPFarm.Local.TimerService.Delete();
+                Assert.StartsWith("There was an error while retrieving timer jobs.", w.ClickAndWait("refreshJobs", 1)[0]);
             }
         }
 
@@ -438,6 +444,11 @@ namespace DradeNo.Tests
                 }
                 Assert.Equal(counts.OrderByDescending(c => c), counts);
                 Assert.True(counts.First() > counts.Last());
+
+                // A query that fails is reported, and the button works again.
+                Directory.Delete(w.Farm.PathOf("Logs"), true);
+                Assert.StartsWith("There was an error while retrieving log records.", w.ClickAndWait("GetLogBtn", 1)[0]);
+                Assert.True(w.Get<Button>("GetLogBtn").Enabled);
             }
         }
 

@@ -43,6 +43,10 @@ namespace DradeNo.Tests
             Assert.Empty(Modifications(farm));
             Assert.Empty(GridMods(w));
             Assert.All(deployed, m => Assert.False(HasNode(m.WebConfig, m.XPath), m.WebConfig + ": " + m.XPath));
+
+            // A web.config that is not well-formed fails the retraction, and the window says so.
+            File.WriteAllText(deployed[0].WebConfig, "<configuration>");
+            Assert.StartsWith("There was an error while retracting web.config modifications.", w.ClickAndWait("retractWebConfMods", 1)[0]);
         }, Deploy);
 
         [Fact]
@@ -123,6 +127,19 @@ namespace DradeNo.Tests
         });
 
         [Fact]
+        public void MissingsRemoveReportsARemovalThatFails() => Run(MissingsTab, (farm, w) =>
+        {
+            w.ClickAndWait("analyze");
+            Check(w, Features, MissingFeatures(farm)[0]);
+            Check(w, WebParts, MissingWebParts(farm)[0]);
+            farm.Sql("WSS_Content", "DROP TABLE [dbo].[Features]");
+            farm.Sql("WSS_Content", "DROP TABLE [dbo].[AllWebParts]");
+            // The removal's error, then the reload's.
+            Assert.StartsWith("There was an error while removing missing features.", w.ClickAndWait("removeMissingFeauteres", 2)[0]);
+            Assert.StartsWith("There was an error while removing missing web parts.", w.ClickAndWait("removeMissingWebparts", 2)[0]);
+        });
+
+        [Fact]
         public void DataCollectionListsEverySiteWithItsFeatureState() => Run(DeploymentTab, (farm, w) =>
         {
             var expected = SiteStates(farm);
@@ -161,6 +178,17 @@ namespace DradeNo.Tests
             Assert.Equal(locked.ToString(), Objects(farm.Xml(), "SPSiteData").Single(s => (string)s.Attribute("Name") == lockedUrl).ToString());
             Assert.Equal(after.OrderBy(s => s.Key), Shown(w).OrderBy(s => s.Key));
             Assert.All(w.Get<CheckedListBox>(SiteList).Items.Cast<SiteFeatureStatus>(), s => Assert.Equal(s.Url == lockedUrl, s.ToString().Contains("(Unauthorized)")));
+        });
+
+        [Fact]
+        public void DataCollectionApplyReportsASiteThatCannotBeReadAndUnlocksTheTab() => Run(DeploymentTab, (farm, w) =>
+        {
+            var list = w.Get<CheckedListBox>(SiteList);
+            int index = list.Items.Cast<SiteFeatureStatus>().ToList().FindIndex(s => s.HasFeature);
+            Microsoft.SharePoint.Administration.SPFarm.Local.GetObject(((SiteFeatureStatus)list.Items[index]).SiteId).Delete();
+            list.SetItemChecked(index, false);
+            Assert.StartsWith("There was an error while activating feature.", w.ClickAndWait("applyFeatures", 1)[0]);
+            Assert.True(w.Get<Button>("applyFeatures").Enabled);
         });
 
         [Fact]

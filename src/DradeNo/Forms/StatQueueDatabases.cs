@@ -227,6 +227,7 @@ namespace DradeNo.Forms
             this.toolStripStatusLabel1.Text = "Completed";
             this.connectBtn.Enabled = true;
             this.createBtn.Enabled = true;
+            this.detachBtn.Enabled = true;
             this.t.Stop();
             this.toolStripProgressBar1.Value = 0;
 
@@ -395,11 +396,11 @@ namespace DradeNo.Forms
             MLConfig config = MLConfig.Local;
 
             worker.ReportProgress(0, "Check if selected database is not statistic database");
-            // The name comparison against the configured queue database runs only when a queue
-            // database id is stored.
-            if (MLConfig.Local.QueueDatabaseId != Guid.Empty)
+            // The name comparison against the configured statistics database runs only when a
+            // statistics database is stored.
+            if (config.StatDatabase != null)
             {
-                if (!StatQueueDatabases.IsStatDbNotQueue(connectOptions.ServerName, connectOptions.DatabaseName))
+                if (config.StatDatabase.Name.ToUpper().Equals(connectOptions.DatabaseName.ToUpper()) && config.StatDatabase.Server.Name.ToUpper().Equals(connectOptions.ServerName.ToUpper()))
                 {
                     throw new Exception("Selected database is current statistic database. Input other database name and continue.");
                 }
@@ -510,6 +511,7 @@ namespace DradeNo.Forms
                         {
                             s.AppendFormat("INSERT INTO @WebAppGuids (OldWebAppGuid, NewWebAppGuid) VALUES ('{0}', '{1}')", siteAssociations[i].OldSite.WebAppId, siteAssociations[i].NewSite.WebAppId);
                             s.AppendLine();
+                            webAppPerformedList.Add(siteAssociations[i].OldSite.WebAppId);
                         }
                     }
                 }
@@ -691,6 +693,7 @@ namespace DradeNo.Forms
             this.detachDbWorker.RunWorkerAsync(this.GetConnectionOptions());
             this.createBtn.Enabled = false;
             this.connectBtn.Enabled = false;
+            this.detachBtn.Enabled = false;
         }
 
         private void DetachDbWorker_DoWork(object sender, DoWorkEventArgs e)
