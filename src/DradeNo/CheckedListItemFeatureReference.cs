@@ -9,10 +9,10 @@ namespace DradeNo
     /// </summary>
     public class CheckedListItemFeatureReference{
         public FeatureReference featureReference;
-        public CheckedListItemFeatureReference(FeatureReference featureReference, Guid dbIg, Guid webAppId)
+        public CheckedListItemFeatureReference(FeatureReference featureReference, Guid dbId, Guid webAppId)
         {
             this.featureReference = featureReference;
-            DataBaseId = dbIg;
+            DataBaseId = dbId;
             WebApplicationId = webAppId;
         }
 

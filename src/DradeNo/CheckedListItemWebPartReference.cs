@@ -9,10 +9,10 @@ namespace DradeNo
    /// </summary>
    public class CheckedListItemWebPartReference{
         public WebPartReference webPartReference;
-        public CheckedListItemWebPartReference(WebPartReference webPartReference, Guid dbIg, Guid webAppId)
+        public CheckedListItemWebPartReference(WebPartReference webPartReference, Guid dbId, Guid webAppId)
         {
             this.webPartReference = webPartReference;
-            DataBaseId = dbIg;
+            DataBaseId = dbId;
             WebApplicationId = webAppId;
         }
 

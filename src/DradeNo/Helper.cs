@@ -133,19 +133,19 @@ namespace DradeNo
             // All is used as a loop: the lambda always returns true, so every column is visited.
             dt.Columns.Cast<DataColumn>().All((DataColumn col) =>
             {
-                int maxColLenth = col.ColumnName.Length;
-                int maxDataLenth = 0;
+                int maxColLength = col.ColumnName.Length;
+                int maxDataLength = 0;
                 if (dt.Rows.Count > 0)
                 {
-                    maxDataLenth = dt.Rows.Cast<DataRow>().Select(row => row[col].ToString().Length).Max();
+                    maxDataLength = dt.Rows.Cast<DataRow>().Select(row => row[col].ToString().Length).Max();
                 }
                 // Column width is the longer of the header and the widest value; for example,
                 // header "Id" with values "7" and "1234" gives 4.
-                if (maxColLenth > maxDataLenth)
+                if (maxColLength > maxDataLength)
                 {
-                    maxDataLenth = maxColLenth;
+                    maxDataLength = maxColLength;
                 }
-                maxLength.Add(maxDataLenth);
+                maxLength.Add(maxDataLength);
                 return true;
             });
 

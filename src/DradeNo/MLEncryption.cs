@@ -165,10 +165,10 @@ namespace DradeNo {
             if (input == null) input = "";
             // Encoding.Default is the ANSI code page of the machine, so the same text can give a
             // different token on machines with other code pages.
-            var upd = MLMD5HashUtils.ComputeHashForBuffer(System.Text.Encoding.Default.GetBytes(input));
+            var hash = MLMD5HashUtils.ComputeHashForBuffer(System.Text.Encoding.Default.GetBytes(input));
             var sb = new StringBuilder();
-            for (var i = 0; i < upd.Length; i++)
-                sb.Append(upd[i].ToString("x2"));
+            for (var i = 0; i < hash.Length; i++)
+                sb.Append(hash[i].ToString("x2"));
             return $"[Hidden: {sb.ToString().Substring(0, 8).ToUpper()}]";
         }
 

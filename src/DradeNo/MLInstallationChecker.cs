@@ -139,7 +139,7 @@ namespace DradeNo
                 // Only the first site collection of the Central Administration web application is
                 // checked. If it cannot be opened, the catch marks the whole section failed and no
                 // detail rows are added.
-                using (SPSite CASite = ((SPWebApplication)SPAdministrationWebApplication.Local).Sites[0])
+                using (SPSite CASite = SPAdministrationWebApplication.Local.Sites[0])
                 {
                     foreach (string featureName in MLInstallationVars.centralAdministrationFeatures)
                     {
@@ -227,24 +227,24 @@ namespace DradeNo
                         }
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
                     DataRow row = retval.NewRow();
                     row[CommonStrings.InstallTblMain] = CommonStrings.InstallWebConfig;
                     row[CommonStrings.InstallTblServer] = server.Name;
                     row[CommonStrings.InstallTblStatus] = CommonStrings.InstallFail;
-                    row[CommonStrings.InstallTblMessage] = ex2.Message;
+                    row[CommonStrings.InstallTblMessage] = ex.Message;
                     retval.Rows.Add(row);
                 }
             }
 
-            DataRow row2 = retval.NewRow();
-            row2[CommonStrings.InstallTblMain] = CommonStrings.InstallWebConfig;
-            row2 = GetRowWithStatus(() =>
+            DataRow summaryRow = retval.NewRow();
+            summaryRow[CommonStrings.InstallTblMain] = CommonStrings.InstallWebConfig;
+            summaryRow = GetRowWithStatus(() =>
             {
                 return !IsFailExist(retval);
-            }, row2);
-            retval.Rows.InsertAt(row2, 0);
+            }, summaryRow);
+            retval.Rows.InsertAt(summaryRow, 0);
 
             return retval;
         }
@@ -303,40 +303,40 @@ namespace DradeNo
                         }
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
                     DataRow row = retval.NewRow();
                     row[CommonStrings.InstallTblMain] = CommonStrings.InstallResources;
                     row[CommonStrings.InstallTblServer] = server.Name;
                     row[CommonStrings.InstallTblStatus] = CommonStrings.InstallFail;
-                    row[CommonStrings.InstallTblMessage] = ex2.Message;
+                    row[CommonStrings.InstallTblMessage] = ex.Message;
                     retval.Rows.Add(row);
                 }
             }
 
-            DataRow row2 = retval.NewRow();
-            row2[CommonStrings.InstallTblMain] = CommonStrings.InstallResources;
-            row2 = GetRowWithStatus(() =>
+            DataRow summaryRow = retval.NewRow();
+            summaryRow[CommonStrings.InstallTblMain] = CommonStrings.InstallResources;
+            summaryRow = GetRowWithStatus(() =>
             {
                 return !IsFailExist(retval);
-            }, row2);
-            retval.Rows.InsertAt(row2, 0);
+            }, summaryRow);
+            retval.Rows.InsertAt(summaryRow, 0);
             return retval;
         }
 
         public static DataTable MLTimerJobs()
         {
             DataTable retval = GetEmptyInstallationDataTable();
-            Dictionary<string, string> jloAll = MLAdditionalXmlHelper.GetAllMLJobs();
+            Dictionary<string, string> allJobs = MLAdditionalXmlHelper.GetAllMLJobs();
             // A job fails when the deployment helper lists it as not deployed. Only the dictionary
             // values are used, so they must be the same job names that helper returns.
-            List<string> jlNotDeployed = MLJobsInfo.GetNotDeployedMLJobs();
-            foreach (string jobName in jloAll.Values)
+            List<string> notDeployedJobs = MLJobsInfo.GetNotDeployedMLJobs();
+            foreach (string jobName in allJobs.Values)
             {
                 DataRow row = retval.NewRow();
                 row[CommonStrings.InstallTblMain] = CommonStrings.InstallTimerJobs;
                 row[CommonStrings.InstallTblSub] = jobName;
-                row[CommonStrings.InstallTblStatus] = jlNotDeployed.Contains(jobName) ? CommonStrings.InstallFail : CommonStrings.InstallPass;
+                row[CommonStrings.InstallTblStatus] = notDeployedJobs.Contains(jobName) ? CommonStrings.InstallFail : CommonStrings.InstallPass;
                 retval.Rows.Add(row);
             }
 
@@ -392,21 +392,21 @@ namespace DradeNo
         /// </summary>
         public static string ReportInstallationCheck()
         {
-            DataTable assMapi = MLAssembliesMapilab();
-            assMapi.Merge(MLAssembliesDevexpress());
-            assMapi.Merge(MLConfigCheck());
-            assMapi.Merge(MLStatisticSolution());
-            assMapi.Merge(MLStatisticsDbVersion());
-            assMapi.Merge(MLWebConfigs());
-            assMapi.Merge(MLResources());
-            assMapi.Merge(MLFeaturesDefinitions());
-            assMapi.Merge(MLSitesFeatures());
-            assMapi.Merge(MLWebServiceFeatures());
-            assMapi.Merge(MLTimerJobs());
+            DataTable reportTable = MLAssembliesMapilab();
+            reportTable.Merge(MLAssembliesDevexpress());
+            reportTable.Merge(MLConfigCheck());
+            reportTable.Merge(MLStatisticSolution());
+            reportTable.Merge(MLStatisticsDbVersion());
+            reportTable.Merge(MLWebConfigs());
+            reportTable.Merge(MLResources());
+            reportTable.Merge(MLFeaturesDefinitions());
+            reportTable.Merge(MLSitesFeatures());
+            reportTable.Merge(MLWebServiceFeatures());
+            reportTable.Merge(MLTimerJobs());
 
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("Harepoint analytics installation info:");
-            sb.Append(Helper.DataTableToFormattedString(assMapi));
+            sb.Append(Helper.DataTableToFormattedString(reportTable));
 
             return sb.ToString();
         }
@@ -745,8 +745,7 @@ namespace DradeNo
             {
                 // Passes only if the configuration object is registered as a child of the local
                 // farm. Any exception during the lookup is treated as not installed.
-                bool retVal = SPFarm.Local.GetChild<MLConfig>() != null;
-                return retVal;
+                return SPFarm.Local.GetChild<MLConfig>() != null;
             }
             catch
             {
@@ -810,7 +809,7 @@ namespace DradeNo
             string webConfigPathRemote = Path.Combine(GetRemotePath(machineName, webAppPath), "web.config");
 
             XmlDocument doc = new XmlDocument();
-            using (System.IO.StreamReader reader = new System.IO.StreamReader(new FileStream(webConfigPathRemote, FileMode.Open, FileAccess.Read, FileShare.Read)))
+            using (StreamReader reader = new StreamReader(new FileStream(webConfigPathRemote, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 doc.Load(reader);
                 foreach (string wcm in webConfigModifications)
@@ -880,7 +879,7 @@ namespace DradeNo
         private static string GetWindowsDirectoryWMI(string machineName)
         {
             string scopeString = string.Format(@"\\{0}\root\cimv2", machineName);
-            string queryString = string.Format(@"SELECT windowsdirectory FROM Win32_OperatingSystem");
+            string queryString = @"SELECT windowsdirectory FROM Win32_OperatingSystem";
 
             var managementScope = new ManagementScope(scopeString);
             managementScope.Connect();
@@ -903,7 +902,7 @@ namespace DradeNo
         private static bool IsWindows64bit(string machineName)
         {
             string scopeString = string.Format(@"\\{0}\root\cimv2", machineName);
-            string queryString = string.Format(@"SELECT * FROM Win32_OperatingSystem");
+            string queryString = @"SELECT * FROM Win32_OperatingSystem";
 
             var managementScope = new ManagementScope(scopeString);
             managementScope.Connect();

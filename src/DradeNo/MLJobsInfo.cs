@@ -68,7 +68,7 @@ namespace DradeNo
         {
             // Writes the private server field directly, because the job's server is not set
             // through any public member here. A null server means the job may run on any server.
-            var afd = typeof(SPJobDefinition).GetField("m_Server", BindingFlags.Instance | BindingFlags.NonPublic);
+            var serverField = typeof(SPJobDefinition).GetField("m_Server", BindingFlags.Instance | BindingFlags.NonPublic);
 
             SPServer server = null;
             if (!isAny)
@@ -79,7 +79,7 @@ namespace DradeNo
             }
 
             // Throws a NullReferenceException when the field lookup above found nothing.
-            afd.SetValue(job, server);
+            serverField.SetValue(job, server);
             job.Update();
         }
 
@@ -151,7 +151,7 @@ namespace DradeNo
         /// <param name="job">Harepoint Job's instance for that you need to get full History</param>
         public static DataTable GetJobHistory(SPJobDefinition job)
         {
-            var result = new DataTable(string.Format("History job"));
+            var result = new DataTable("History job");
             result.Columns.Add(CommonStrings.JobsTblJobName);
             result.Columns.Add(CommonStrings.JobsTblServer);
             result.Columns.Add(CommonStrings.JobsTblWebApplication);
@@ -211,7 +211,7 @@ namespace DradeNo
         /// <summary>
         /// Returns empty DataTable with defined columns for Harepoint Jobs
         /// </summary>
-        private static DataTable GetJobsEmtyDataTable()
+        private static DataTable GetJobsEmptyDataTable()
         {
             return new DataTable("JobsInformation")
             {
@@ -249,7 +249,7 @@ namespace DradeNo
         /// </summary>
         public static DataTable GetJobsInfoDataTableFull()
         {
-            DataTable result = GetJobsEmtyDataTable();
+            DataTable result = GetJobsEmptyDataTable();
 
             var allMlJobs = MLAdditionalXmlHelper.GetAllMLJobs();
             var runningJobs = GetRunningJobs();
@@ -314,21 +314,21 @@ namespace DradeNo
 
                 // Index 0 is the newest history entry by end time, so the three columns show the
                 // last three runs.
-                var jobStatus = GetPreviusStatus(currentJobDefinition, 0);
+                var jobStatus = GetPreviousStatus(currentJobDefinition, 0);
                 newRow[CommonStrings.JobsTblPreviousStatus1] = jobStatus.Status;
                 newRow[CommonStrings.JobsTblPreviousTime1] = jobStatus.StartTime != DateTime.MinValue ? jobStatus.StartTime.ToLocalTime().ToString() : CommonStrings.NA;
                 newRow[CommonStrings.JobsTblPreviousEndTime1] = jobStatus.EndTime != DateTime.MinValue ? jobStatus.EndTime.ToLocalTime().ToString() : CommonStrings.NA;
                 newRow[CommonStrings.JobsTblPreviousDuration1] = jobStatus.Duration;
                 newRow[CommonStrings.JobsTblPreviousServer1] = jobStatus.Server;
 
-                jobStatus = GetPreviusStatus(currentJobDefinition, 1);
+                jobStatus = GetPreviousStatus(currentJobDefinition, 1);
                 newRow[CommonStrings.JobsTblPreviousStatus2] = jobStatus.Status;
                 newRow[CommonStrings.JobsTblPreviousTime2] = jobStatus.StartTime != DateTime.MinValue ? jobStatus.StartTime.ToLocalTime().ToString() : CommonStrings.NA;
                 newRow[CommonStrings.JobsTblPreviousEndTime2] = jobStatus.EndTime != DateTime.MinValue ? jobStatus.EndTime.ToLocalTime().ToString() : CommonStrings.NA;
                 newRow[CommonStrings.JobsTblPreviousDuration2] = jobStatus.Duration;
                 newRow[CommonStrings.JobsTblPreviousServer2] = jobStatus.Server;
 
-                jobStatus = GetPreviusStatus(currentJobDefinition, 2);
+                jobStatus = GetPreviousStatus(currentJobDefinition, 2);
                 newRow[CommonStrings.JobsTblPreviousStatus3] = jobStatus.Status;
                 newRow[CommonStrings.JobsTblPreviousTime3] = jobStatus.StartTime != DateTime.MinValue ? jobStatus.StartTime.ToLocalTime().ToString() : CommonStrings.NA;
                 newRow[CommonStrings.JobsTblPreviousEndTime3] = jobStatus.EndTime != DateTime.MinValue ? jobStatus.EndTime.ToLocalTime().ToString() : CommonStrings.NA;
@@ -386,10 +386,10 @@ namespace DradeNo
             var jobs = MLAdditionalXmlHelper.GetAllMLJobs();
             // Compares display names without regard to case or surrounding spaces and takes the
             // first match. Returns null when no name matches or when the farm holds no such job.
-            var job = jobs.Where(j => j.Value.ToLower().Trim() == title.ToLower().Trim()).Select(j => j.Key).FirstOrDefault();
-            if (!string.IsNullOrEmpty(job))
+            var typeName = jobs.Where(j => j.Value.ToLower().Trim() == title.ToLower().Trim()).Select(j => j.Key).FirstOrDefault();
+            if (!string.IsNullOrEmpty(typeName))
             {
-                return GetMLJobDefinition(job);
+                return GetMLJobDefinition(typeName);
             }
             else
             {
@@ -458,16 +458,16 @@ namespace DradeNo
             ConstructorInfo constructor = null;
             // A one-argument constructor wins at once and stops the search. A four-argument one is
             // only kept, so a later one-argument constructor still replaces it.
-            foreach (var constructor1 in constructors)
+            foreach (var candidate in constructors)
             {
-                if (constructor1.GetParameters().Length == 1)
+                if (candidate.GetParameters().Length == 1)
                 {
-                    constructor = constructor1;
+                    constructor = candidate;
                     break;
                 }
-                else if (constructor1.GetParameters().Length == 4)
+                else if (candidate.GetParameters().Length == 4)
                 {
-                    constructor = constructor1;
+                    constructor = candidate;
                 }
             }
 
@@ -654,8 +654,8 @@ namespace DradeNo
             // objects differ.
             if (job.Server != server)
             {
-                var afd = typeof(SPJobDefinition).GetField("m_Server", BindingFlags.Instance | BindingFlags.NonPublic);
-                afd.SetValue(job, server);
+                var serverField = typeof(SPJobDefinition).GetField("m_Server", BindingFlags.Instance | BindingFlags.NonPublic);
+                serverField.SetValue(job, server);
             }
         }
 
@@ -672,7 +672,7 @@ namespace DradeNo
         /// <summary>
         /// Returns Status of the job's History entry at 'index' (newest first by end time)
         /// </summary>
-        private static JobsStatus GetPreviusStatus(SPJobDefinition job, int index)
+        private static JobsStatus GetPreviousStatus(SPJobDefinition job, int index)
         {
             // History is sorted again on every call, so each row reads the full history three
             // times.
@@ -724,10 +724,10 @@ namespace DradeNo
 
             foreach (var currentJobName in jobsNames.Keys)
             {
-                SPJobDefinition sPJobDefinition = GetMLJobDefinition(currentJobName);
-                if (sPJobDefinition != null)
+                SPJobDefinition jobDefinition = GetMLJobDefinition(currentJobName);
+                if (jobDefinition != null)
                 {
-                    result.Add(sPJobDefinition);
+                    result.Add(jobDefinition);
                 }
             }
 

@@ -32,7 +32,7 @@ namespace DradeNo
         /// Features activated in the database whose id no feature definition of the farm has,
         /// keyed by feature id; each names the webs (server-relative URLs) it is activated on.
         /// </summary>
-        public static Dictionary<Guid, FeatureReference> GetMissingFeauteres(SPContentDatabase database)
+        public static Dictionary<Guid, FeatureReference> GetMissingFeatures(SPContentDatabase database)
         {
             HashSet<Guid> definitions = new HashSet<Guid>(SPFarm.Local.FeatureDefinitions.Select(d => d.Id));
             Dictionary<Guid, FeatureReference> result = new Dictionary<Guid, FeatureReference>();
@@ -120,7 +120,7 @@ namespace DradeNo
             return result;
         }
 
-        public static void RemoveMissingFeauteres(SPContentDatabase database, Dictionary<Guid, FeatureReference> features)
+        public static void RemoveMissingFeatures(SPContentDatabase database, Dictionary<Guid, FeatureReference> features)
         {
             DeleteRows(database, "DELETE FROM [dbo].[Features] WHERE [FeatureId] = @id", features.Keys);
         }
@@ -138,7 +138,7 @@ namespace DradeNo
             table.Columns.Add(CommonStrings.MissTblName);
             foreach (SPContentDatabase database in GetDatabases())
             {
-                foreach (FeatureReference feature in GetMissingFeauteres(database).Values)
+                foreach (FeatureReference feature in GetMissingFeatures(database).Values)
                 {
                     table.Rows.Add(database.Name, CommonStrings.MissFeature, feature.ToString());
                 }

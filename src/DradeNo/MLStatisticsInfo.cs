@@ -716,8 +716,7 @@ namespace DradeNo
         /// </summary>
         private static SPFeatureDefinition GetFeatureDefinition(SPSite site)
         {
-            SPFeatureDefinition sf = null;
-            sf = GetFeatureDefinition();
+            SPFeatureDefinition sf = GetFeatureDefinition();
             try
             {
                 if (site.RootWeb.UIVersion <= 4)

@@ -33,8 +33,7 @@ namespace DradeNo
         private static string[] eventIds = new string[] { "rv*", "sv*", "ds*", "ak*", "em*", "vk*", "ip*" };
         public static string GetStr()
         {
-            string result = string.Empty;
-            return result;
+            return string.Empty;
         }
         private  static DataTable GetUlsEmptyDataTable()
         {
@@ -118,14 +117,14 @@ namespace DradeNo
         }
         public static string GetULSLogFolderPath()
         {
-            return UpdateEnviromentValues(SPDiagnosticsService.Local.LogLocation);
+            return UpdateEnvironmentValues(SPDiagnosticsService.Local.LogLocation);
         }
         /// <summary>
         /// Expands %NAME% tokens, e.g. "%CommonProgramFiles%\Logs" becomes the variable's value
         /// plus "\Logs". An undefined variable is replaced by nothing, and any failure returns the
         /// path as far as it was expanded.
         /// </summary>
-        private static string UpdateEnviromentValues(string sourcePath)
+        private static string UpdateEnvironmentValues(string sourcePath)
         {
             Regex envReg = new Regex("%([^%]+)%");
             string result = sourcePath;

@@ -91,7 +91,7 @@ namespace DradeNo
                 dr["Zone"] = cfg.ZoneName;
                 dr["Path"] = cfg.Path;
                 // True only when every required XPath already matches a node in the file.
-                dr["Status"] = CheckWbConfogForMapilabsRecords(cfg.Path);
+                dr["Status"] = CheckWebConfigForMapilabsRecords(cfg.Path);
                 resTbl.Rows.Add(dr);
             }
             return resTbl;
@@ -225,10 +225,10 @@ namespace DradeNo
                         if (!string.IsNullOrEmpty(nodeAttrs))
                         {
                             var xmlAttrs = GetAttributes(nodeAttrs);
-                            foreach (string attringnm in xmlAttrs.Keys)
+                            foreach (string attrName in xmlAttrs.Keys)
                             {
-                                var xmlAttr = doc.CreateAttribute(attringnm);
-                                xmlAttr.Value = xmlAttrs[attringnm];
+                                var xmlAttr = doc.CreateAttribute(attrName);
+                                xmlAttr.Value = xmlAttrs[attrName];
                                 newNode.Attributes.Append(xmlAttr);
                             }
                         }
@@ -297,7 +297,7 @@ namespace DradeNo
 
         #region Checking and altering web configs
 
-        static bool CheckWbConfogForMapilabsRecords(string webConfig)
+        static bool CheckWebConfigForMapilabsRecords(string webConfig)
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;

@@ -203,7 +203,7 @@ namespace DradeNo
             typ.GetMethod("Deploy", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { service.WebConfigModifications });
         }
 
-        public static void RetractSelectedWebConfigMods(List<WebConfInfo> deploy)
+        public static void RetractSelectedWebConfigMods(List<WebConfInfo> selected)
         {
             SPWebService admS = SPWebService.AdministrationService;
             SPWebService cntS = SPWebService.ContentService;
@@ -215,7 +215,7 @@ namespace DradeNo
             bool changedAdm = false;
 
             
-            foreach (WebConfInfo webConfInfo in deploy)
+            foreach (WebConfInfo webConfInfo in selected)
             {
                 if (webConfInfo.IsContent)
                 {

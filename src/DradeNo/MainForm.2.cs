@@ -468,7 +468,7 @@ namespace DradeNo
             List<Object> result = new List<object>();
             foreach (SPContentDatabase database in listOfDBs)
             {
-                foreach (var feature in MLMissingObjectsInfo.GetMissingFeauteres(database))
+                foreach (var feature in MLMissingObjectsInfo.GetMissingFeatures(database))
                 {
                     // Each item carries its database id and web application id, so removal can
                     // later find the database it came from.
@@ -562,7 +562,7 @@ namespace DradeNo
             {
                 if (dictFeatures.Keys.Contains(db.Id))
                 {
-                    MLMissingObjectsInfo.RemoveMissingFeauteres(db, dictFeatures[db.Id]);
+                    MLMissingObjectsInfo.RemoveMissingFeatures(db, dictFeatures[db.Id]);
                 }
             }
 

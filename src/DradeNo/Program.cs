@@ -44,8 +44,7 @@ namespace DradeNo
             {
                 // In GUI mode the process's console window is hidden before the form is created,
                 // so only the form stays visible.
-                var windowHandle = GetConsoleWindow();
-                ShowWindow(windowHandle, SW_HIDE);
+                ShowWindow(GetConsoleWindow(), SW_HIDE);
                 Console.WriteLine("gui version started");
                 // These handlers are registered before Application.Run so that exceptions thrown
                 // while building MainForm are also shown and end the app.
@@ -198,20 +197,20 @@ namespace DradeNo
                             string unitType = args[idxDate + 2];
                             // A negative count moves from into the future, giving from > to; it is
                             // not rejected here.
-                            int unit = int.Parse(args[idxDate + 3]);
+                            int count = int.Parse(args[idxDate + 3]);
                             from = DateTime.Now;
                             switch (unitType)
                             {
                                 case "h":
-                                    from = from.AddHours(-1 * unit);
+                                    from = from.AddHours(-1 * count);
                                     break;
 
                                 case "d":
-                                    from = from.AddDays(-1 * unit);
+                                    from = from.AddDays(-1 * count);
                                     break;
 
                                 case "m":
-                                    from = from.AddMinutes(-1 * unit);
+                                    from = from.AddMinutes(-1 * count);
                                     break;
 
                                 default:

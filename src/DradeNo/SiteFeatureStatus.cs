@@ -11,13 +11,13 @@ namespace DradeNo
 
         private Guid siteId;
         private bool hasRights;
-        private bool isFeature;
+        private bool hasFeature;
         private string url;
 
-        public SiteFeatureStatus(Guid siteId, bool isFeature, string url)
+        public SiteFeatureStatus(Guid siteId, bool hasFeature, string url)
         {
             this.siteId = siteId;
-            this.isFeature = isFeature;
+            this.hasFeature = hasFeature;
 
             this.hasRights = true;
 
@@ -36,7 +36,7 @@ namespace DradeNo
         {
             get
             {
-                return isFeature;
+                return hasFeature;
             }
         }
 

@@ -160,7 +160,7 @@ namespace DradeNo.Infos
             config.EffectiveDataFilterRules.ReadXml(filtersReader);
 
             //Policy
-            FillPolieciesFromXml(config.Policies, configuration.Policies);
+            FillPoliciesFromXml(config.Policies, configuration.Policies);
 
 
             //AdditionalFarms
@@ -193,7 +193,7 @@ namespace DradeNo.Infos
         /// Writes each Policy element back into the public field named by its name attribute; names
         /// that match no public instance field, or fields without PersistedAttribute, are skipped.
         /// </summary>
-        private static void FillPolieciesFromXml(MLPolicies policies, string xml)
+        private static void FillPoliciesFromXml(MLPolicies policies, string xml)
         {
             using (StringReader stringReader = new StringReader(xml))
             {
@@ -238,11 +238,11 @@ namespace DradeNo.Infos
                                             // the colon is trimmed because GetPoliciesXml writes a
                                             // space after it. A display name containing ':' would
                                             // be cut short.
-                                            var tmpArray = arrayElementsString.Split(':');
+                                            var nameAndValue = arrayElementsString.Split(':');
                                             // Only entries already in the collection are updated,
                                             // looked up by display name; the collection itself is
                                             // not rebuilt.
-                                            policies.reportSecurityDataTypeCollection.GetByDisplayName(tmpArray[0]).Value = bool.Parse(tmpArray[1].Trim());
+                                            policies.reportSecurityDataTypeCollection.GetByDisplayName(nameAndValue[0]).Value = bool.Parse(nameAndValue[1].Trim());
                                         }
                                     }
                                     else
@@ -361,7 +361,7 @@ namespace DradeNo.Infos
 
                                     foreach (MLReportSecurityDataType item in arrayPolicy)
                                     {
-                                        // Format "DisplayName: True", which FillPolieciesFromXml
+                                        // Format "DisplayName: True", which FillPoliciesFromXml
                                         // splits on ':' and trims.
                                         arrayValues.Add(item.DisplayName + ": " + item.Value.ToString());
                                     }
@@ -399,9 +399,9 @@ namespace DradeNo.Infos
                     rulesReader.DtdProcessing = DtdProcessing.Prohibit;
                     string currNodeName = string.Empty;
                     MLDataFilterRule.InfoField fieldId = MLDataFilterRule.InfoField.None;
-                    bool fieldIdProccesed = false;
+                    bool fieldIdProcessed = false;
                     MLDataFilterCondition.MLRelop relop = MLDataFilterCondition.MLRelop.CONTAINS;
-                    bool relopProccessed = false;
+                    bool relopProcessed = false;
                     string expression = string.Empty;
                     bool ignoreForEvents = false;
                     while (rulesReader.Read())
@@ -418,11 +418,11 @@ namespace DradeNo.Infos
                                 {
                                     case "FieldId":
                                         fieldId = (MLDataFilterRule.InfoField)Enum.Parse(typeof(MLDataFilterRule.InfoField), rulesReader.Value);
-                                        fieldIdProccesed = true;
+                                        fieldIdProcessed = true;
                                         break;
                                     case "Relop":
                                         relop = (MLDataFilterCondition.MLRelop)Enum.Parse(typeof(MLDataFilterCondition.MLRelop), rulesReader.Value);
-                                        relopProccessed = true;
+                                        relopProcessed = true;
                                         break;
                                     case "Expression":
                                         expression = rulesReader.Value;
@@ -438,7 +438,7 @@ namespace DradeNo.Infos
                                     // Empty Expression elements produce no text node, so
                                     // expression stays empty and only the LESS, GREATER, LESSEQ
                                     // and GREATEREQ operators accept it.
-                                    if (!fieldIdProccesed || !relopProccessed)
+                                    if (!fieldIdProcessed || !relopProcessed)
                                         throw new Exception();//Rule xml doesnot contain all values
 
                                     //throw exception if expression is not defined
@@ -457,8 +457,8 @@ namespace DradeNo.Infos
                                     // Per-rule state is reset so values do not carry over to the
                                     // next Rule; relop keeps its last value but must be read again
                                     // before it counts.
-                                    fieldIdProccesed = false;
-                                    relopProccessed = false;
+                                    fieldIdProcessed = false;
+                                    relopProcessed = false;
                                     expression = string.Empty;
                                     ignoreForEvents = false;
                                 }
@@ -476,14 +476,14 @@ namespace DradeNo.Infos
             return rules;
         }
 
-        private static string GetAdditionalFieldsXml(MLAdditionalFieldsCollection2 additionalField2s)
+        private static string GetAdditionalFieldsXml(MLAdditionalFieldsCollection2 additionalFields)
         {
             using (StringWriter sw = new StringWriter())
             {
                 using (XmlTextWriter writer = new XmlTextWriter(sw))
                 {
                     writer.WriteStartElement("AdditionalFields");
-                    foreach (MLAdditionalField2 field in additionalField2s)
+                    foreach (MLAdditionalField2 field in additionalFields)
                     {
                         writer.WriteStartElement("AdditionalField");
                         writer.WriteAttributeString("Name", field.Name);
