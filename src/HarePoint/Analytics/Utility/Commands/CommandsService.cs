@@ -42,11 +42,11 @@ namespace HarePoint.Analytics.Utility.Commands
 		{
 			var commandParameters = GetCommandParameters(commandType);
 
-			var commadExecutor = (CommandBase)Activator.CreateInstance(commandType);
+			var commandExecutor = (CommandBase)Activator.CreateInstance(commandType);
 
 			if (!commandParameters.Any())
 			{
-				commadExecutor.Process();
+				commandExecutor.Process();
 				return;
 			}
 
@@ -109,10 +109,10 @@ namespace HarePoint.Analytics.Utility.Commands
 					throw new NotSupportedParameterValueTypeException(parameter.Parameter, property.PropertyType);
 				}
 
-				property.SetValue(commadExecutor, valueObject, null);
+				property.SetValue(commandExecutor, valueObject, null);
 			}
 
-			commadExecutor.Process();
+			commandExecutor.Process();
 		}
 
 		/// <summary>
@@ -121,32 +121,32 @@ namespace HarePoint.Analytics.Utility.Commands
 		/// </summary>
 		public string GetHelpMessage()
 		{
-			var commads = GetExistingCommands();
+			var commands = GetExistingCommands();
 
-			StringBuilder commadsMsgBuilder = new StringBuilder();
+			StringBuilder commandsMsgBuilder = new StringBuilder();
 
-			foreach (var command in commads)
+			foreach (var command in commands)
 			{
 
-				commadsMsgBuilder.AppendLine("Command name " + command.Key.Command + ".");
+				commandsMsgBuilder.AppendLine("Command name " + command.Key.Command + ".");
 
 				var parameters = GetCommandParameters(command.Value);
 
 				foreach (var parameter in parameters)
 				{
-					commadsMsgBuilder.AppendLine("\tParameter " + parameter.Value.Parameter + ":");
-					commadsMsgBuilder.AppendLine("\t\t" + GetParameterRequiredMsg(parameter.Value.IsRequired));
+					commandsMsgBuilder.AppendLine("\tParameter " + parameter.Value.Parameter + ":");
+					commandsMsgBuilder.AppendLine("\t\t" + GetParameterRequiredMsg(parameter.Value.IsRequired));
 					if (parameter.Value.AllowedValues != null
 						&& parameter.Value.AllowedValues.Length > 0)
 					{
-						commadsMsgBuilder.AppendLine("\t\t" + GetParameterAllowedValuesMsg(parameter.Value.AllowedValues));
+						commandsMsgBuilder.AppendLine("\t\t" + GetParameterAllowedValuesMsg(parameter.Value.AllowedValues));
 					}
 				}
 
-				commadsMsgBuilder.AppendLine("");
+				commandsMsgBuilder.AppendLine("");
 			}
 
-			return commadsMsgBuilder.ToString();
+			return commandsMsgBuilder.ToString();
 		}
 
 		string GetParameterRequiredMsg(bool isRequired)

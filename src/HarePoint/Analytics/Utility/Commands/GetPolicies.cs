@@ -45,17 +45,15 @@ namespace HarePoint.Analytics.Utility.Commands
 				{
 					// Site collection IDs are shown as URLs. Opening each SPSite needs farm
 					// access, and a deleted site throws and stops the whole listing.
-					foreach (Guid sPSiteId in (Guid[]) value)
+					foreach (Guid siteId in (Guid[]) value)
 					{
-						using (SPSite webSite = new SPSite(sPSiteId)) {
-							values.Add(webSite.Url);
+						using (SPSite site = new SPSite(siteId)) {
+							values.Add(site.Url);
 						}
 					}
 				} else if (value is string[])
 				{
-					var valuesStringArray = (string[])value;
-
-					values.AddRange(valuesStringArray);
+					values.AddRange((string[])value);
 				}
 				else if (value == null)
 				{

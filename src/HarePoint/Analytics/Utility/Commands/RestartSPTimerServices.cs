@@ -36,32 +36,32 @@ namespace HarePoint.Analytics.Utility.Commands
 				try
 				{
 					var machineName = instance.Server.DisplayName;
-					using ServiceController TimerService = new ServiceController(serviceName, machineName);
+					using ServiceController serviceController = new ServiceController(serviceName, machineName);
 					WriteObject("Restarting "+TimerServiceName+ " on server " + machineName + "...");
 					WriteObject("The "+ TimerServiceName + " is stopping.");
 					// Only a running service is restarted, so the stop-pending check below can
 					// never match.
-					if (TimerService.Status != ServiceControllerStatus.Running)
+					if (serviceController.Status != ServiceControllerStatus.Running)
 					{
 						WriteObject("Can't restart " + TimerServiceName + ". It must be enabled and running.");
 						continue;
 					}
 
-					if (TimerService.Status != ServiceControllerStatus.Stopped && TimerService.Status != ServiceControllerStatus.StopPending)
+					if (serviceController.Status != ServiceControllerStatus.Stopped && serviceController.Status != ServiceControllerStatus.StopPending)
 					{
-						TimerService.Stop();
+						serviceController.Stop();
 						// WaitForStatus has no timeout, so a hanging stop blocks the whole
 						// command.
-						TimerService.WaitForStatus(ServiceControllerStatus.Stopped);
+						serviceController.WaitForStatus(ServiceControllerStatus.Stopped);
 					}
 					WriteObject("The " + TimerServiceName + " was stopped successfully.");
 					// A short pause between the stop and the start.
 					Thread.Sleep(1000);
 					WriteObject("The " + TimerServiceName + " is starting.");
-					if (TimerService.Status == ServiceControllerStatus.Stopped || TimerService.Status == ServiceControllerStatus.StopPending)
+					if (serviceController.Status == ServiceControllerStatus.Stopped || serviceController.Status == ServiceControllerStatus.StopPending)
 					{
-						TimerService.Start();
-						TimerService.WaitForStatus(ServiceControllerStatus.Running);
+						serviceController.Start();
+						serviceController.WaitForStatus(ServiceControllerStatus.Running);
 						WriteObject("The " + TimerServiceName + " was started successfully.");
 					}
 				}

@@ -30,13 +30,13 @@ namespace HarePoint.Analytics.Utility.Commands
         const string allowModifyReportTemplates = "allowmodifyreporttemplates";
         const string useDataCollectionFiltersOnHttp = "usedatacollectionfiltersonhttp";
         const string useDataCollectionFiltersOnQueueProcessing = "usedatacollectionfiltersonqueueprocessing";
-        const string allowForAuhorized = "allowforauthorized";
+        const string allowForAuthorized = "allowforauthorized";
         const string allowForAnonymous = "allowforanonymous";
         const string disableReport = "disablereport";
         const string enableReport = "enablereport";
         const string disableSiteCollection = "disablesitecollection";
         const string enableSiteCollection = "enablesitecollection";
-        const string disaleWebApp = "disablewebapp";
+        const string disableWebApp = "disablewebapp";
         const string enableWebApp = "enablewebapp";
         const string collectDbsForSites = "collectdbsforsites";
         const string exportLinksAsText = "exportlinksastext";
@@ -81,13 +81,13 @@ namespace HarePoint.Analytics.Utility.Commands
             allowModifyReportTemplates,
             useDataCollectionFiltersOnHttp,
             useDataCollectionFiltersOnQueueProcessing,
-            allowForAuhorized,
+            allowForAuthorized,
             allowForAnonymous,
             disableReport,
             enableReport,
             disableSiteCollection,
             enableSiteCollection,
-            disaleWebApp,
+            disableWebApp,
             enableWebApp,
             collectDbsForSites,
             exportLinksAsText,
@@ -179,7 +179,7 @@ namespace HarePoint.Analytics.Utility.Commands
                         ExtractPolicy(Value, ref policies.useDataCollectionFiltersOnQueueProcessing);
                         break;
 
-                    case allowForAuhorized:
+                    case allowForAuthorized:
                         ExtractPolicy(Value, ref policies.allowForAuthorized);
                         break;
 
@@ -207,7 +207,7 @@ namespace HarePoint.Analytics.Utility.Commands
 
                     // Disabling a web application disables each of its site collections one by
                     // one, using the same list as single site collections.
-                    case disaleWebApp:
+                    case disableWebApp:
                         UpdateDisabledWebApps(Value, true, policies);
                         break;
 
@@ -285,7 +285,7 @@ namespace HarePoint.Analytics.Utility.Commands
                     // Mail priority is a string field but only takes three fixed values, so it
                     // uses its own check instead of the plain string overload.
                     case mailPriority:
-                        SetMailPrioritys(Value, ref policies.mailPriority);
+                        SetMailPriority(Value, ref policies.mailPriority);
                         break;
                     case restCacheLimit:
                         ExtractPolicy(Value, ref policies.restCacheLimit);
@@ -339,7 +339,7 @@ namespace HarePoint.Analytics.Utility.Commands
         /// <summary>
         /// The comparison is case-sensitive: "High" or "LOW" throws MLSyntaxException.
         /// </summary>
-        private static void SetMailPrioritys(string value, ref string retVal)
+        private static void SetMailPriority(string value, ref string retVal)
         {
             if (value == "high" || value == "low" || value == "normal")
             {
@@ -472,8 +472,7 @@ namespace HarePoint.Analytics.Utility.Commands
                 // list even when the feature remains active.
                 try
                 {
-                    Guid featureID = Guid.Empty;
-                    featureID = MLFeaturesIDs.Site15;
+                    Guid featureID = MLFeaturesIDs.Site15;
                         
                     // Remove Analytics Site Feature
                     if (site.Features[featureID] != null)

@@ -27,9 +27,9 @@ namespace HarePoint.Analytics.Utility.Commands.CustomReports
             // happened.
             bool isRemoved = config.CustomReports.Remove(Code);
             if (isRemoved)
-                WriteObject("Report " + (string)Code + " was successfully removed.");
+                WriteObject("Report " + Code + " was successfully removed.");
             else
-                WriteObject("Report " + (string)Code + " was not found.");
+                WriteObject("Report " + Code + " was not found.");
 
             // The configuration is saved even when nothing was removed.
             config.Update();
