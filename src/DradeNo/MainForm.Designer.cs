@@ -189,7 +189,7 @@ namespace DradeNo
             this.mainTab.Controls.Add(this.CustomReportsTab);
             this.mainTab.Dock = DockStyle.Fill;
             this.mainTab.Name = "mainTab";
-            this.mainTab.SelectedIndexChanged += new System.EventHandler(this.tabControl1_SelectedIndexChanged);
+            this.mainTab.SelectedIndexChanged += new System.EventHandler(this.mainTab_SelectedIndexChanged);
             // GeneralInfoTab
             this.GeneralInfoTab.Controls.Add(this.tableLayoutPanel8);
             this.GeneralInfoTab.Name = "GeneralInfoTab";
@@ -276,7 +276,7 @@ namespace DradeNo
             // popularQueueBtn
             this.popularQueueBtn.Dock = DockStyle.Fill;
             this.popularQueueBtn.Name = "popularQueueBtn";
-            this.popularQueueBtn.Click += new System.EventHandler(this.button1_Click);
+            this.popularQueueBtn.Click += new System.EventHandler(this.popularQueueBtn_Click);
             // dbQueriesToCsv
             this.dbQueriesToCsv.Dock = DockStyle.Fill;
             this.dbQueriesToCsv.Name = "dbQueriesToCsv";
@@ -371,7 +371,7 @@ namespace DradeNo
             this.button1.Dock = DockStyle.Fill;
             this.button1.Name = "button1";
             this.button1.Text = "Last run logs to ZIP";
-            this.button1.Click += new System.EventHandler(this.button1_Click_1);
+            this.button1.Click += new System.EventHandler(this.button1_Click);
             // tableLayoutPanel3
             this.tableLayoutPanel3.ColumnCount = 2;
             this.tableLayoutPanel3.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
@@ -531,13 +531,13 @@ namespace DradeNo
             this.GlobalWcRb.Name = "GlobalWcRb";
             this.GlobalWcRb.TabStop = true;
             this.GlobalWcRb.Text = "Modifications that SharePoint applies to the web applications";
-            this.GlobalWcRb.CheckedChanged += new System.EventHandler(this.radioButton2_CheckedChanged);
+            this.GlobalWcRb.CheckedChanged += new System.EventHandler(this.webConfigRb_CheckedChanged);
             // manualWcRb
             this.manualWcRb.Dock = DockStyle.Fill;
             this.webConfigMainPanel.SetColumnSpan(this.manualWcRb, 2);
             this.manualWcRb.Name = "manualWcRb";
             this.manualWcRb.Text = "Lines written directly into the web.config files";
-            this.manualWcRb.CheckedChanged += new System.EventHandler(this.radioButton2_CheckedChanged);
+            this.manualWcRb.CheckedChanged += new System.EventHandler(this.webConfigRb_CheckedChanged);
             // globalWebConfLayout
             this.globalWebConfLayout.ColumnCount = 4;
             this.globalWebConfLayout.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 200F));
@@ -580,7 +580,7 @@ namespace DradeNo
             // retractSelected
             this.retractSelected.Dock = DockStyle.Fill;
             this.retractSelected.Name = "retractSelected";
-            this.retractSelected.Click += new System.EventHandler(this.deploySelected_Click);
+            this.retractSelected.Click += new System.EventHandler(this.retractSelected_Click);
             // manualWebConfLayout
             this.manualWebConfLayout.ColumnCount = 4;
             this.manualWebConfLayout.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 200F));
@@ -1013,7 +1013,7 @@ namespace DradeNo
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "MainForm";
             this.Activated += new System.EventHandler(this.MainForm_Activated);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.MainForm_Load);
             this.Move += new System.EventHandler(this.MainForm_Move);
             this.Resize += new System.EventHandler(this.MainForm_Resize);
             ((System.ComponentModel.ISupportInitialize)(this.overallGridView)).EndInit();

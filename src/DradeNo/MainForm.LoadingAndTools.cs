@@ -36,7 +36,7 @@ namespace DradeNo
             {
                 MessageBox.Show(string.Format("There was an error while deploying web.config modifications.\n {0}", e.Error.ToString()), InterfaceStrings.MainFormTitle);
             }
-            UpdateWebConfigmodifications();
+            UpdateWebConfigModifications();
             DeployWebConfMods.Enabled = true;
         }
 
@@ -206,7 +206,7 @@ namespace DradeNo
         private void ShowLoadingForm(TabPage tab, string text = null)
         {
             // The overlay is only drawn for the tab being viewed. The is_* flags keep the state,
-            // so tabControl1_SelectedIndexChanged can show the overlay again later.
+            // so mainTab_SelectedIndexChanged can show the overlay again later.
             if (!IsTabSelected(tab))
                 return;
 
@@ -254,7 +254,7 @@ namespace DradeNo
         /// The case indexes must match the page order of mainTab. When the user switches tabs, the
         /// overlay is shown again only if that tab's own flag is still set.
         /// </summary>
-        private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
+        private void mainTab_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Loading activation 
             bool current_tab_loading = false;
@@ -306,8 +306,7 @@ namespace DradeNo
                 return;
 
             bool restoreSettings = result == DialogResult.Yes;
-            var selJobs = GetSelectedJobsNames();
-            foreach (string job in selJobs)
+            foreach (string job in GetSelectedJobsNames())
             {
                 MLJobsInfo.RecreateJob(job, restoreSettings);
             }
@@ -459,7 +458,7 @@ namespace DradeNo
             }
         }
 
-        private void radioButton2_CheckedChanged(object sender, EventArgs e)
+        private void webConfigRb_CheckedChanged(object sender, EventArgs e)
         {
             if ((sender as RadioButton).Name == "manualWcRb")
             {
@@ -521,8 +520,7 @@ namespace DradeNo
 
         private void webConfManualRefreshWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            DataTable dt = MLWebConfigManual.GetWebConfigsModsInfo();
-            e.Result = dt;
+            e.Result = MLWebConfigManual.GetWebConfigsModsInfo();
         }
 
         private void ManualWebConfRefresh()
@@ -563,22 +561,22 @@ namespace DradeNo
         private void retractWebConfMods_Click_1(object sender, EventArgs e)
         {
             MLWebModificationsInfo.RetractAllWebModifications();
-            UpdateWebConfigmodifications();
+            UpdateWebConfigModifications();
         }
 
         private void DeployWebConfMods_Click_1(object sender, EventArgs e)
         {
             MLWebModificationsInfo.DeployAllWebModifications();
-            UpdateWebConfigmodifications();
+            UpdateWebConfigModifications();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void popularQueueBtn_Click(object sender, EventArgs e)
         {
             PopularQueueHits hits = new PopularQueueHits();
             hits.Show();
         }
 
-        private void deploySelected_Click(object sender, EventArgs e)
+        private void retractSelected_Click(object sender, EventArgs e)
         {
             List<WebConfInfo> selected = new List<WebConfInfo>();
             foreach (DataGridViewRow row in webConfigModifications.Rows)
@@ -596,7 +594,7 @@ namespace DradeNo
                 }
             }
             MLWebModificationsInfo.RetractSelectedWebConfigMods(selected);
-            UpdateWebConfigmodifications();
+            UpdateWebConfigModifications();
         }
 
         private void dbQueriesToCsv_Click(object sender, EventArgs e)
@@ -699,7 +697,7 @@ namespace DradeNo
 
         }
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void button1_Click(object sender, EventArgs e)
         {
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(bw_lastLog_DoWork);
@@ -760,7 +758,7 @@ namespace DradeNo
             {
                 SaveFileDialog dlg = new SaveFileDialog();
                 dlg.Filter = "ZIP files (*.zip)|*.zip";                
-                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (dlg.ShowDialog() == DialogResult.OK)
                 {                    
                     MLULSLogsInfo.SaveUlsLogsToArchive(e.Result as string[], dlg.FileName);
                     // The archive is written on the UI thread before the overlay is hidden.
@@ -804,8 +802,7 @@ namespace DradeNo
             {
                 // The DataTable from the background load replaces the one set at the start of the
                 // refresh.
-                DataTable dt = (DataTable)e.Result;
-                customReportsGrid.DataSource = dt;
+                customReportsGrid.DataSource = (DataTable)e.Result;
             }
             DeactivateCustomReportsLoading();
         }
@@ -960,7 +957,7 @@ namespace DradeNo
 
         private void databasesBtn_Click(object sender, EventArgs e)
         {
-            DradeNo.Forms.StatQueueDatabases sqDb = new DradeNo.Forms.StatQueueDatabases(this);
+            StatQueueDatabases sqDb = new StatQueueDatabases(this);
             sqDb.Show();
         }
 

@@ -44,7 +44,7 @@ namespace DradeNo
             this.ActivatePoliciesLoading();
         }
 
-        private void UpdateWebConfigmodifications()
+        private void UpdateWebConfigModifications()
         {
             BackgroundWorker webModifications = new BackgroundWorker();
             // Both web.config source choices are locked while loading so a switch cannot start a
@@ -75,17 +75,15 @@ namespace DradeNo
         private void UpdateMissingWebParts()
         {
             missingWebpartsChkLstBx.Items.Clear();
-            // The variable name repeats the one used for features, but the handlers wired here are
-            // the web part ones.
-            BackgroundWorker analyzeMissingFeatures = new BackgroundWorker();
-            analyzeMissingFeatures.DoWork += analyzeMissingWebParts_DoWork;
-            analyzeMissingFeatures.RunWorkerCompleted += analyzeMissingWebParts_RunWorkerCompleted;
-            analyzeMissingFeatures.RunWorkerAsync(databaseCmbBx.SelectedItem.ToString());
+            BackgroundWorker analyzeMissingWebParts = new BackgroundWorker();
+            analyzeMissingWebParts.DoWork += analyzeMissingWebParts_DoWork;
+            analyzeMissingWebParts.RunWorkerCompleted += analyzeMissingWebParts_RunWorkerCompleted;
+            analyzeMissingWebParts.RunWorkerAsync(databaseCmbBx.SelectedItem.ToString());
             this.ActivateMissingLoading();
 
         }
 
-        private void UpdateSitesAndFeaturesChkBxLst(List<Guid> unauthorizerd = null)
+        private void UpdateSitesAndFeaturesChkBxLst(List<Guid> unauthorizedSites = null)
         {
             // The loading state is set before the worker starts, so the completion handler's
             // deactivate always follows it.
@@ -93,7 +91,7 @@ namespace DradeNo
             BackgroundWorker sitesAndFeat = new BackgroundWorker();
             sitesAndFeat.DoWork += sitesAndFeat_DoWork;
             sitesAndFeat.RunWorkerCompleted += sitesAndFeat_RunWorkerCompleted;
-            sitesAndFeat.RunWorkerAsync(unauthorizerd);
+            sitesAndFeat.RunWorkerAsync(unauthorizedSites);
         }
 
         private void bgWorker_ulsLog_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -416,7 +414,7 @@ namespace DradeNo
             JobHistoryForm jhf = new JobHistoryForm();
             jhf.Show();
             jhf.HistroryGrid.DataSource = resultTable;
-            jhf.HistroryGrid.Sort(jhf.HistroryGrid.Columns[CommonStrings.JobsTblStartTime], System.ComponentModel.ListSortDirection.Descending);
+            jhf.HistroryGrid.Sort(jhf.HistroryGrid.Columns[CommonStrings.JobsTblStartTime], ListSortDirection.Descending);
             this.DeactivateTimerJobsLoading();
         }
 
@@ -514,9 +512,9 @@ namespace DradeNo
             List<Object> result = new List<object>();
             foreach (SPContentDatabase database in listOfDBs)
             {
-                foreach (var feature in MLMissingObjectsInfo.GetMissingWebParts(database))
+                foreach (var webPart in MLMissingObjectsInfo.GetMissingWebParts(database))
                 {
-                    CheckedListItemWebPartReference item = new CheckedListItemWebPartReference(feature.Value, database.Id, database.WebApplication.Id);
+                    CheckedListItemWebPartReference item = new CheckedListItemWebPartReference(webPart.Value, database.Id, database.WebApplication.Id);
                     result.Add(item);
                 }
             }
@@ -542,14 +540,14 @@ namespace DradeNo
             List<CheckedListItemFeatureReference> features = (List<CheckedListItemFeatureReference>)e.Argument;
             // Picked features are grouped first by content database id, then by feature id. This
             // lets each database get one removal call holding only its own references.
-            Dictionary<Guid, Dictionary<Guid, MAPILab.SharePoint.CleanMissingDependencies.ItemReferences.FeatureReference>> dictFeatures
-                = new Dictionary<Guid, Dictionary<Guid, MAPILab.SharePoint.CleanMissingDependencies.ItemReferences.FeatureReference>>();
+            Dictionary<Guid, Dictionary<Guid, FeatureReference>> dictFeatures
+                = new Dictionary<Guid, Dictionary<Guid, FeatureReference>>();
 
             foreach (CheckedListItemFeatureReference feat in features)
             {
                 if (!dictFeatures.Keys.Contains(feat.DataBaseId))
                 {
-                    dictFeatures.Add(feat.DataBaseId, new Dictionary<Guid, MAPILab.SharePoint.CleanMissingDependencies.ItemReferences.FeatureReference>());
+                    dictFeatures.Add(feat.DataBaseId, new Dictionary<Guid, FeatureReference>());
                 }
                 // Dictionary.Add throws ArgumentException if the same feature id is picked twice
                 // for one database, and that ends the whole removal run.
@@ -582,27 +580,27 @@ namespace DradeNo
 
         private void removeMissingWebParts_DoWork(object sender, DoWorkEventArgs e)
         {
-            List<CheckedListItemWebPartReference> features = (List<CheckedListItemWebPartReference>)e.Argument;
+            List<CheckedListItemWebPartReference> webParts = (List<CheckedListItemWebPartReference>)e.Argument;
             // Same grouping as for features: database id, then web part id, so each database gets
             // one RemoveMissingWebparts call.
-            Dictionary<Guid, Dictionary<Guid, WebPartReference>> dictFeatures = new Dictionary<Guid, Dictionary<Guid, MAPILab.SharePoint.CleanMissingDependencies.ItemReferences.WebPartReference>>();
+            Dictionary<Guid, Dictionary<Guid, WebPartReference>> dictWebParts = new Dictionary<Guid, Dictionary<Guid, WebPartReference>>();
 
-            foreach (CheckedListItemWebPartReference feat in features)
+            foreach (CheckedListItemWebPartReference webPart in webParts)
             {
-                if (!dictFeatures.Keys.Contains(feat.DataBaseId))
+                if (!dictWebParts.Keys.Contains(webPart.DataBaseId))
                 {
-                    dictFeatures.Add(feat.DataBaseId, new Dictionary<Guid, WebPartReference>());
+                    dictWebParts.Add(webPart.DataBaseId, new Dictionary<Guid, WebPartReference>());
                 }
                 // A repeated web part id within one database makes Dictionary.Add throw, which
                 // stops the run before any database is cleaned.
-                dictFeatures[feat.DataBaseId].Add(feat.webPartReference.m_id, feat.webPartReference);
+                dictWebParts[webPart.DataBaseId].Add(webPart.webPartReference.m_id, webPart.webPartReference);
             }
             List<SPContentDatabase> dbs = MLMissingObjectsInfo.GetDatabases();
             foreach (SPContentDatabase db in dbs)
             {
-                if (dictFeatures.Keys.Contains(db.Id))
+                if (dictWebParts.Keys.Contains(db.Id))
                 {
-                    MLMissingObjectsInfo.RemoveMissingWebparts(db, dictFeatures[db.Id]);
+                    MLMissingObjectsInfo.RemoveMissingWebparts(db, dictWebParts[db.Id]);
                 }
             }
         }
@@ -756,7 +754,7 @@ namespace DradeNo
             }
             // Reloading shows the modifications left after retraction. The reload also locks the
             // source choices again until it completes.
-            UpdateWebConfigmodifications();
+            UpdateWebConfigModifications();
             this.retractWebConfMods.Enabled = true;
         }
     }

@@ -185,8 +185,8 @@ namespace DradeNo
             }
             catch (Exception)
             {
-                System.Windows.Forms.MessageBox.Show(InterfaceStrings.SqlServSartError, InterfaceStrings.MainFormTitle);
-                System.Environment.Exit(1);
+                MessageBox.Show(InterfaceStrings.SqlServSartError, InterfaceStrings.MainFormTitle);
+                Environment.Exit(1);
             }
 
             InitializeComponent();
@@ -287,7 +287,7 @@ namespace DradeNo
             installationCheck.Text = InterfaceStrings.InstallationCheckBtn;
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             // The overlay is owned by this form so that it stays above the form and is closed
             // together with it.
@@ -307,7 +307,7 @@ namespace DradeNo
             // The level list is built from the enum names, so GetLogBtn_Click can parse the
             // selected text back with Enum.Parse.
             levelCmbBx.DataSource = Enum.GetNames(typeof(MLULSLogsInfo.MsgLevel)).ToList();
-            UpdateWebConfigmodifications();
+            UpdateWebConfigModifications();
             DatabasesComboboxBind();
             UpdateSitesAndFeaturesChkBxLst(null);
             reportFrom.Value = DateTime.Now.AddHours(-1);
@@ -350,19 +350,19 @@ namespace DradeNo
         /// </summary>
         private List<String> GetSelectedJobsColumnValues(string columnName)
         {
-            List<String> jobsNames = new List<String>();
+            List<String> values = new List<String>();
             DataGridViewSelectedRowCollection selectedRows = jobsDtGrdVw.SelectedRows;
             if (selectedRows.Count == 0)
             {
-                return jobsNames;
+                return values;
             }
 
             foreach (DataGridViewRow item in selectedRows)
             {
-                jobsNames.Add(item.Cells[columnName].Value.ToString());
+                values.Add(item.Cells[columnName].Value.ToString());
             }
 
-            return jobsNames;
+            return values;
         }
 
         /// <summary>
@@ -404,13 +404,13 @@ namespace DradeNo
 
             // Holds the last restored index taken from the list. It stays 0 when nothing could be
             // restored, so row 0 is the fallback.
-            int biggestSelected = 0;
+            int lastRestoredIndex = 0;
             foreach (int rowIndex in selectedRowsIndexes)
             {
                 if (rowIndex < grid.RowCount)
                 {
                     grid.Rows[rowIndex].Selected = true;
-                    biggestSelected = rowIndex;
+                    lastRestoredIndex = rowIndex;
                 }
 
             }
@@ -419,7 +419,7 @@ namespace DradeNo
             if (currentRowIndex < grid.RowCount)
                 grid.CurrentCell = grid[0, currentRowIndex];
             else
-                grid.CurrentCell = grid[0, biggestSelected];
+                grid.CurrentCell = grid[0, lastRestoredIndex];
         }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace DradeNo
             ulsLogDataGridView.DataSource = null;
             args.Add(LogFrom.Value);
             args.Add(LogTo.Value);
-            args.Add((MLULSLogsInfo.MsgLevel)Enum.Parse(typeof(MLULSLogsInfo.MsgLevel), levelCmbBx.SelectedValue.ToString()));
+            args.Add(Enum.Parse(typeof(MLULSLogsInfo.MsgLevel), levelCmbBx.SelectedValue.ToString()));
             BackgroundWorker bgWorker = new BackgroundWorker();
 
             bgWorker.DoWork += new DoWorkEventHandler(bgWorker_ulsLog_DoWork);
@@ -652,7 +652,7 @@ namespace DradeNo
         {
             ActivateSiteCollectionLoading(InterfaceStrings.ApplyFeatureForSitesMsg);
             applyFeatures.Enabled = false;
-            Dictionary<Guid, bool> applySiteIdDataType = new Dictionary<Guid, bool>();
+            Dictionary<Guid, bool> siteFeatureChanges = new Dictionary<Guid, bool>();
 
             for (int i = 0; i < sitesAndFeatureChkBxLst.Items.Count; i++)
             {
@@ -666,14 +666,14 @@ namespace DradeNo
                 // so Add throws if the list holds the same site twice.
                 if (currentItem.HasFeature != featureStatus)
                 {
-                    applySiteIdDataType.Add(siteId, featureStatus);
+                    siteFeatureChanges.Add(siteId, featureStatus);
                 }
             }
 
             BackgroundWorker bgWorker = new BackgroundWorker();
             bgWorker.DoWork += new DoWorkEventHandler(applySiteFeat_DoWork);
             bgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(applySiteFeat_RunWorkerCompleted);
-            bgWorker.RunWorkerAsync(applySiteIdDataType);
+            bgWorker.RunWorkerAsync(siteFeatureChanges);
         }
 
         private void generateReport_Click(object sender, EventArgs e)
@@ -709,8 +709,7 @@ namespace DradeNo
         /// </summary>
         private void reportWorker_ProgressChanged(Object sender, ProgressChangedEventArgs e)
         {
-            string op = e.UserState.ToString();
-            lastReportOp = string.Format("Preparing report: {0}", op);
+            lastReportOp = string.Format("Preparing report: {0}", e.UserState.ToString());
             ShowLoadingForm(ReportTab, lastReportOp);
         }
 
