@@ -17,7 +17,7 @@ namespace DradeNo.Forms
 {
     public partial class StatQueueDatabases : Form
     {
-        private System.Windows.Forms.Timer t;
+        private System.Windows.Forms.Timer progressTimer;
         private BackgroundWorker createDbWorker;
         private BackgroundWorker connectDbWorker;
         private BackgroundWorker detachDbWorker;
@@ -31,28 +31,28 @@ namespace DradeNo.Forms
             // progress handler shows only the UserState string, and the percentage is always 0.
             this.createDbWorker = new BackgroundWorker();
             this.createDbWorker.DoWork += new DoWorkEventHandler(this.CreateDbWorker_DoWork);
-            this.createDbWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.CreateDbWorker_RunWorkerCompleted);
-            this.createDbWorker.ProgressChanged += new ProgressChangedEventHandler(this.CreateDbWorker_ProgressChanged);
+            this.createDbWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.DbWorker_RunWorkerCompleted);
+            this.createDbWorker.ProgressChanged += new ProgressChangedEventHandler(this.DbWorker_ProgressChanged);
             this.createDbWorker.WorkerReportsProgress = true;
             this.createDbWorker.WorkerSupportsCancellation = true;
 
             this.connectDbWorker = new BackgroundWorker();
             this.connectDbWorker.DoWork += new DoWorkEventHandler(this.ConnectDbWorker_DoWork);
-            this.connectDbWorker.ProgressChanged += new ProgressChangedEventHandler(this.CreateDbWorker_ProgressChanged);
-            this.connectDbWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.CreateDbWorker_RunWorkerCompleted);
+            this.connectDbWorker.ProgressChanged += new ProgressChangedEventHandler(this.DbWorker_ProgressChanged);
+            this.connectDbWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.DbWorker_RunWorkerCompleted);
             this.connectDbWorker.WorkerReportsProgress = true;
             this.connectDbWorker.WorkerSupportsCancellation = true;
 
             this.detachDbWorker = new BackgroundWorker();
             this.detachDbWorker.DoWork += new DoWorkEventHandler(this.DetachDbWorker_DoWork);
-            this.detachDbWorker.ProgressChanged += new ProgressChangedEventHandler(this.CreateDbWorker_ProgressChanged);
-            this.detachDbWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.CreateDbWorker_RunWorkerCompleted);
+            this.detachDbWorker.ProgressChanged += new ProgressChangedEventHandler(this.DbWorker_ProgressChanged);
+            this.detachDbWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.DbWorker_RunWorkerCompleted);
             this.detachDbWorker.WorkerReportsProgress = true;
             this.detachDbWorker.WorkerSupportsCancellation = true;
 
-            this.t = new System.Windows.Forms.Timer();
-            this.t.Tick += new EventHandler(this.T_Tick);
-            this.t.Interval = 100;
+            this.progressTimer = new System.Windows.Forms.Timer();
+            this.progressTimer.Tick += new EventHandler(this.ProgressTimer_Tick);
+            this.progressTimer.Interval = 100;
 
             this.parent = mainForm;
         }
@@ -70,7 +70,7 @@ namespace DradeNo.Forms
         /// Bounces the bar in steps of 20 between Minimum and Maximum. With the default 0..100
         /// range it goes 0, 20, …, 100 and back, taking 5 ticks of 100 ms each way.
         /// </summary>
-        private void T_Tick(object sender, EventArgs e)
+        private void ProgressTimer_Tick(object sender, EventArgs e)
         {
             int currentProgress = this.toolStripProgressBar1.Value;
             if (this.isUpStatusAnimation)
@@ -104,7 +104,7 @@ namespace DradeNo.Forms
             // The checked database (Statistics DB unless IsStatisticsDb chose the queue) is enabled;
             // Windows authentication is selected, so the login fields start disabled.
             this.SetChosenDatabase(this.statDBRadioBtn.Checked, this.queueDBRadioBtn.Checked);
-            this.SetAuthentificationEnable(false);
+            this.SetAuthenticationEnable(false);
         }
 
         #region UI methods
@@ -148,7 +148,7 @@ namespace DradeNo.Forms
         {
             if ((sender as RadioButton).Checked)
             {
-                this.SetAuthentificationEnable(false);
+                this.SetAuthenticationEnable(false);
             }
         }
 
@@ -156,7 +156,7 @@ namespace DradeNo.Forms
         {
             if ((sender as RadioButton).Checked)
             {
-                this.SetAuthentificationEnable(true);
+                this.SetAuthenticationEnable(true);
                 this.loginTxt.Focus();
             }
         }
@@ -169,7 +169,7 @@ namespace DradeNo.Forms
             this.dbNameQueueDB.Enabled = isQueueDB;
         }
 
-        private void SetAuthentificationEnable(bool isEnable)
+        private void SetAuthenticationEnable(bool isEnable)
         {
             this.loginTxt.Enabled = isEnable;
             this.passwordTxt.Enabled = isEnable;
@@ -185,7 +185,7 @@ namespace DradeNo.Forms
 
         private void createBtn_Click(object sender, EventArgs e)
         {
-            this.t.Start();
+            this.progressTimer.Start();
             // The connection options are read on the UI thread before the worker starts, so the
             // worker uses that copy of the text boxes.
             this.createDbWorker.RunWorkerAsync(this.GetConnectionOptions());
@@ -209,7 +209,7 @@ namespace DradeNo.Forms
             }
         }
 
-        private void CreateDbWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void DbWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             this.toolStripStatusLabel1.Text = e.UserState as string;
         }
@@ -218,7 +218,7 @@ namespace DradeNo.Forms
         /// Runs for create, connect and detach alike. It re-enables the buttons, stops the
         /// animation and resets the bar even when the work failed.
         /// </summary>
-        private void CreateDbWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void DbWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Error != null)
             { 
@@ -228,7 +228,7 @@ namespace DradeNo.Forms
             this.connectBtn.Enabled = true;
             this.createBtn.Enabled = true;
             this.detachBtn.Enabled = true;
-            this.t.Stop();
+            this.progressTimer.Stop();
             this.toolStripProgressBar1.Value = 0;
 
             // Only when the owner is MainForm is its grid refreshed, after which this dialog is
@@ -254,11 +254,10 @@ namespace DradeNo.Forms
             if (isStatDatabase)
             {
                 config.StatDatabaseId = databaseObjectID;
-                Type type = typeof(MLAdditionalFieldsService);
                 // UpdateTables is non-public and is looked up by name. If it is renamed, GetMethod
                 // returns null and Invoke throws NullReferenceException. It runs after the new id
                 // is set on config but before config.Update().
-                MethodInfo method = type.GetMethod("UpdateTables", BindingFlags.Instance | BindingFlags.NonPublic);
+                MethodInfo method = typeof(MLAdditionalFieldsService).GetMethod("UpdateTables", BindingFlags.Instance | BindingFlags.NonPublic);
                 method.Invoke(MLAdditionalFieldsService.Service, null);
             }
             else
@@ -306,7 +305,7 @@ namespace DradeNo.Forms
 
         private void connectBtn_Click(object sender, EventArgs e)
         {
-            this.t.Start();
+            this.progressTimer.Start();
             this.connectDbWorker.RunWorkerAsync(this.GetConnectionOptions());
             this.createBtn.Enabled = false;
             this.connectBtn.Enabled = false;
@@ -384,8 +383,7 @@ namespace DradeNo.Forms
                 .Invoke(upgradeRolesInstance, new object[] { connectOptions.ConnectionString });
 
             worker.ReportProgress(0, "Performing additional fields update");
-            Type type = typeof(MLAdditionalFieldsService);
-            MethodInfo method = type.GetMethod("UpdateTables", BindingFlags.Instance | BindingFlags.NonPublic);
+            MethodInfo method = typeof(MLAdditionalFieldsService).GetMethod("UpdateTables", BindingFlags.Instance | BindingFlags.NonPublic);
             method.Invoke(MLAdditionalFieldsService.Service, null);
         }
 
@@ -484,10 +482,10 @@ namespace DradeNo.Forms
 
         private static void RunMigrationScript(List<MLSiteAssociationResult> siteAssociations)
         {
-            StringBuilder MigrationScript = new StringBuilder();
-            MigrationScript.Append(Sql.MigrationScript);
+            StringBuilder migrationScript = new StringBuilder();
+            migrationScript.Append(Sql.MigrationScript);
 
-            StringBuilder s = new StringBuilder();
+            StringBuilder changes = new StringBuilder();
             var webAppPerformedList = new List<Guid>();
             for (int i = 0; i < siteAssociations.Count; i++)
             {
@@ -497,8 +495,8 @@ namespace DradeNo.Forms
                 {
                     if (!siteAssociations[i].NewSite.SiteId.Equals(siteAssociations[i].OldSite.SiteId))
                     {
-                        s.AppendFormat("INSERT INTO @SiteGuids VALUES ('{0}', '{1}')", siteAssociations[i].OldSite.SiteId, siteAssociations[i].NewSite.SiteId);
-                        s.AppendLine();
+                        changes.AppendFormat("INSERT INTO @SiteGuids VALUES ('{0}', '{1}')", siteAssociations[i].OldSite.SiteId, siteAssociations[i].NewSite.SiteId);
+                        changes.AppendLine();
                     }
                 }
                 if (!webAppPerformedList.Contains(siteAssociations[i].OldSite.WebAppId))
@@ -509,8 +507,8 @@ namespace DradeNo.Forms
                     {
                         if (!siteAssociations[i].NewSite.WebAppId.Equals(siteAssociations[i].OldSite.WebAppId))
                         {
-                            s.AppendFormat("INSERT INTO @WebAppGuids (OldWebAppGuid, NewWebAppGuid) VALUES ('{0}', '{1}')", siteAssociations[i].OldSite.WebAppId, siteAssociations[i].NewSite.WebAppId);
-                            s.AppendLine();
+                            changes.AppendFormat("INSERT INTO @WebAppGuids (OldWebAppGuid, NewWebAppGuid) VALUES ('{0}', '{1}')", siteAssociations[i].OldSite.WebAppId, siteAssociations[i].NewSite.WebAppId);
+                            changes.AppendLine();
                             webAppPerformedList.Add(siteAssociations[i].OldSite.WebAppId);
                         }
                     }
@@ -518,7 +516,7 @@ namespace DradeNo.Forms
                 
             }
 
-            MigrationScript.Replace("/*Changes*/", s.ToString());
+            migrationScript.Replace("/*Changes*/", changes.ToString());
             
             // The script runs under SharePoint's elevated identity with the stored connection
             // string, not with the login typed into this dialog.
@@ -529,7 +527,7 @@ namespace DradeNo.Forms
                 {
                     using (MLSqlSession session = new MLSqlSession(connectionString))
                     {
-                        using (SqlCommand command = new SqlCommand(MigrationScript.ToString()))
+                        using (SqlCommand command = new SqlCommand(migrationScript.ToString()))
                         {
                             session.ExecuteNonQuery(command);
                         }
@@ -659,8 +657,7 @@ namespace DradeNo.Forms
                 throw new Exception("Stat db not exist");
 
             // create database object
-            Guid statDatabaseId;
-            statDatabaseId = MLStatDatabase.Create(dbOpt.ServerName, dbOpt.DatabaseName, dbOpt.UserName, dbOpt.Password);
+            Guid statDatabaseId = MLStatDatabase.Create(dbOpt.ServerName, dbOpt.DatabaseName, dbOpt.UserName, dbOpt.Password);
 
             MLConfig config = MLConfig.Local;
             if (config.StatDatabaseId != Guid.Empty)
@@ -689,7 +686,7 @@ namespace DradeNo.Forms
 
         private void detachBtn_Click(object sender, EventArgs e)
         {
-            this.t.Start();
+            this.progressTimer.Start();
             this.detachDbWorker.RunWorkerAsync(this.GetConnectionOptions());
             this.createBtn.Enabled = false;
             this.connectBtn.Enabled = false;
